@@ -9,8 +9,7 @@ using static System.Net.WebRequestMethods;
 
 namespace SynoLia
 {
-    [ServiceContract]
-    public interface IService1
+    public partial interface IService1
     {
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "getRMMonthly_TourVisit_Report", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]

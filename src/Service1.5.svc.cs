@@ -3,11 +3,8 @@ using System.Data.SqlClient;
 using Newtonsoft.Json;
 using System.Data;
 using System.Web;
-using SynoLia.Model.AppInMessage;
 using System.Device.Location;
-using SynoLia.Model.AppOutMessage;
 using System.Collections.Generic;
-using static SynoLia.Common;
 using System.Net.Mail;
 using Newtonsoft.Json.Linq;
 using System.Web.Script.Serialization;
@@ -403,7 +400,7 @@ namespace SynoLia
                             {
                                 byteDe = Convert.FromBase64String(InvoiceImage);
                                 filename = OrderId + "_" + EmployeeId.ToString() + ".jpg";
-                                System.IO.File.WriteAllBytes(HttpContext.Current.Server.MapPath("invoiceImages/" + filename), byteDe);
+                                System.IO.File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath("~/invoiceImages/" + filename), byteDe);
                             }
                             DateTime indianDteTime = Helper.getIndianTime();
                          

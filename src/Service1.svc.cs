@@ -12,12 +12,11 @@ using System.Device.Location;
 
 namespace SynoLia
 {
-    public class Service1 : IService1
+    public partial class Service1 : IService1
     {
 
 
 
-        private string connString;
 
 
         public string Product_Category_SubCategory_Brand_Filter(string requestData)

@@ -16,9 +16,8 @@ using System.Web;
 
 namespace SynoLia
 {
-    public class Service1 : IService1
+    public partial class Service1 : IService1
     {
-        string connString, sProfileDomainName;
 
         #region Employee Services
 

@@ -14,9 +14,8 @@ namespace SynoLia
     /// First you have to store recieved data into variables and then pass to Stored Procedures.
     /// You an take help of SQLHelper file to execute Stored Procedures or any SQL Queries.
     /// </summary>
-    public class Service1 : IService1
+    public partial class Service1 : IService1
     {
-        private string connString;
 
         public string Employee_List_Get_By_ParentEmployeeId_ZM(string requestData)
         {

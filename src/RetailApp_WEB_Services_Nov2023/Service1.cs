@@ -10,7 +10,6 @@ using System.Web;
 using System.Security.Cryptography;
 using System.Device.Location;
 using System.Web.Services;
-using System.Web.Http;
 using System.ServiceModel.Activation;
 
 namespace SynoLia

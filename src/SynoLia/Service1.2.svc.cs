@@ -8,10 +8,8 @@ using System.Web.Script.Serialization;
 
 namespace SynoLia
 {
-    public class Service1 : IService1
+    public partial class Service1 : IService1
     {
-        string connString;
-        string sDomainName;
 
 
         public string Employee_Travel_With_Parent(string requestData)

@@ -1,4 +1,3 @@
-using SynoLia.WebMethods;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,7 +10,6 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Web.UI;
-using VALVILIO.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.Xml.Serialization;
@@ -23,7 +21,6 @@ using System.Data.SqlTypes;
 using Newtonsoft.Json.Linq;
 
 
-using VALVILIO;
 
 namespace SynoLia
 {

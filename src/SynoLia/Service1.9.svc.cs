@@ -1,4 +1,3 @@
-using SynoLia.BO_s;
 using System;
 using System.Collections.Generic;
 using System.Data;

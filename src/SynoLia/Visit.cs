@@ -78,7 +78,7 @@ namespace SynoLia
                                 byte[] imageBytes = null;
                                 imageBytes = Convert.FromBase64String(sRetailerPhoto);
                                 fileName = sTourPlanDetailId + "_" + Convert.ToString(sEmployeeId) + "_" + Helper.Format_Image_Name(sRetailerPhotoname) + ".jpg";
-                                System.IO.File.WriteAllBytes(HttpContext.Current.Server.MapPath(@"pobPhotos/" + fileName), imageBytes);
+                                System.IO.File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath(@"~/pobPhotos/" + fileName), imageBytes);
                             }
 
                             string[] paramList1 = new[] { "@TourPlanDetailId", "@RetailerPhotoName", "@EmployeeId", "@PhotoType" };
@@ -765,7 +765,7 @@ namespace SynoLia
                                 DataSet ds = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", new object[] { Convert.ToInt64(sEmployeeId) });
 
                                 List<HolidayDetails> listHoliday = new List<HolidayDetails>();
-                                SqlDataReader sdrHoliD = SqlHelper.ExecuteReader(connString, "Get_Holiday_Details_StateWise_By_EmployeeID", new object[] { Convert.ToInt64(sEmployeeId) });
+                                DataTableReader sdrHoliD = SqlHelper.ExecuteReader(connString, "Get_Holiday_Details_StateWise_By_EmployeeID", new object[] { Convert.ToInt64(sEmployeeId) });
                                 while (sdrHoliD.Read())
                                 {
                                     HolidayDetails objHoliD = new HolidayDetails();

@@ -3,8 +3,7 @@ using System.ServiceModel.Web;
 
 namespace SynoLia
 {
-    [ServiceContract]
-    public interface IService1
+    public partial interface IService1
     {
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]

@@ -7,7 +7,6 @@ using System.Net.Mail;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters;
 using System.Web.UI;
-using WebAPIService;
 namespace SynoLia
 {
     public partial class Service1 : IService1

@@ -12,11 +12,10 @@ using System.IO;
 
 namespace SynoLia
 {
-    public class Service1 : IService1
+    public partial class Service1 : IService1
     {
         #region "Variables Declaration"
 
-        string connString;
         #endregion
 
         #region "Master"
@@ -690,7 +689,7 @@ namespace SynoLia
                             {
                                 ProfileImageBytes = System.Convert.FromBase64String(ProfilePhoto);
                                 ProfilePhotoName = FirstName + "_" + LastName + "_" + EmployeeId.ToString() + ".jpg";
-                                string profilePhotoFolder = Path.GetFullPath(HttpContext.Current.Server.MapPath("profile-photo/"));
+                                string profilePhotoFolder = Path.GetFullPath(System.Web.Hosting.HostingEnvironment.MapPath("~/profile-photo/"));
                                 if (!profilePhotoFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
                                     profilePhotoFolder += Path.DirectorySeparatorChar;
                                 string profilePhotoPath = Path.GetFullPath(Path.Combine(profilePhotoFolder, ProfilePhotoName));

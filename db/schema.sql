@@ -1,0 +1,183 @@
+-- Tables of the service's database (MariaDB standing in for SQL Server): the entities that many parts share.
+-- Created if missing, never dropped here. Each db/<part>.sql adds the columns and tables of its own part
+-- (ALTER TABLE ... ADD COLUMN IF NOT EXISTS, CREATE TABLE IF NOT EXISTS).
+CREATE TABLE IF NOT EXISTS Designation (
+    DesignationId INT AUTO_INCREMENT PRIMARY KEY,
+    DesignationName VARCHAR(100) NOT NULL,
+    ShortName VARCHAR(10) NULL
+);
+
+CREATE TABLE IF NOT EXISTS StateMaster (
+    StateId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    StateName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS CityMaster (
+    CityId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    StateId BIGINT NOT NULL,
+    CityName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS CityAreaMaster (
+    CityAreaId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    CityId BIGINT NOT NULL,
+    CityAreaName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS EmployeeMaster (
+    EmployeeId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    EmployeeCode VARCHAR(50) NOT NULL UNIQUE,
+    FirstName VARCHAR(100),
+    LastName VARCHAR(100),
+    EmailId VARCHAR(200),
+    MobileNo VARCHAR(20),
+    DesignationId INT NULL,
+    ParentEmployeeId BIGINT NULL,
+    StateId BIGINT NULL,
+    CityId BIGINT NULL,
+    HeadQuater VARCHAR(100) NULL,
+    ProfilePhoto VARCHAR(200) NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS Login (
+    LoginId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    EmployeeId BIGINT NOT NULL UNIQUE,
+    Password VARCHAR(200) NULL,
+    DeviceID VARCHAR(200) NULL,
+    IsFirstTimeLogin BOOL NOT NULL DEFAULT 1,
+    LastLoginDateTime DATETIME NULL
+);
+
+CREATE TABLE IF NOT EXISTS CustomerType (
+    CustomerTypeId INT AUTO_INCREMENT PRIMARY KEY,
+    CustomerTypeName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS BusinessPartnerMaster (
+    BusinessPartnerId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    BusinessPartnerCode VARCHAR(50) NULL,
+    FirstName VARCHAR(100),
+    LastName VARCHAR(100),
+    FirmName VARCHAR(200) NULL,
+    CustomerTypeId INT NULL,
+    EmployeeId BIGINT NULL,
+    StateId BIGINT NULL,
+    CityId BIGINT NULL,
+    CityAreaId BIGINT NULL,
+    Address VARCHAR(500) NULL,
+    EmailId VARCHAR(200) NULL,
+    MobileNo VARCHAR(20) NULL,
+    Latitude DECIMAL(12,8) NULL,
+    Longitude DECIMAL(12,8) NULL,
+    Password VARCHAR(200) NULL,
+    IsFirstTimeLogin BOOL NOT NULL DEFAULT 1,
+    IsApproved BOOL NOT NULL DEFAULT 0,
+    IsActive BOOL NOT NULL DEFAULT 1,
+    CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE IF NOT EXISTS StockistMaster (
+    StockistId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    StockistName VARCHAR(200) NOT NULL,
+    EmployeeId BIGINT NULL,
+    CityId BIGINT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS ProductCategory (
+    CategoryId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    CategoryName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS ProductSubCategory (
+    SubCategoryId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    CategoryId BIGINT NOT NULL,
+    SubCategoryName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS ProductBrand (
+    BrandId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    BrandName VARCHAR(100) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS ProductMaster (
+    ProductId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    ProductName VARCHAR(200) NOT NULL,
+    CategoryId BIGINT NULL,
+    SubCategoryId BIGINT NULL,
+    BrandId BIGINT NULL,
+    MRP DECIMAL(18,2) NULL,
+    PTR DECIMAL(18,2) NULL,
+    ProductImageName VARCHAR(200) NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS SchemeMaster (
+    SchemeId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    SchemeName VARCHAR(200) NOT NULL,
+    SchemeTypeId INT NULL,
+    EligibilityPrice DECIMAL(18,2) NULL,
+    StartDate DATE NULL,
+    EndDate DATE NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS OrderMaster (
+    OrderId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    OrderNo VARCHAR(50) NULL,
+    BusinessPartnerId BIGINT NULL,
+    EmployeeId BIGINT NULL,
+    StockistId BIGINT NULL,
+    SchemeId BIGINT NULL,
+    OrderDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    TotalAmount DECIMAL(18,2) NULL,
+    OrderStatus VARCHAR(50) NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderProduct (
+    OrderProductId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    OrderId BIGINT NOT NULL,
+    ProductId BIGINT NOT NULL,
+    Quantity INT NOT NULL DEFAULT 0,
+    Rate DECIMAL(18,2) NULL,
+    Amount DECIMAL(18,2) NULL
+);
+
+CREATE TABLE IF NOT EXISTS TourPlan (
+    TourPlanId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    EmployeeId BIGINT NOT NULL,
+    TourPlanDate DATE NOT NULL,
+    TourPlanStatus VARCHAR(50) NULL,
+    Remarks VARCHAR(500) NULL,
+    CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE IF NOT EXISTS TourPlanDetail (
+    TourPlanDetailId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    TourPlanId BIGINT NOT NULL,
+    BusinessPartnerId BIGINT NULL,
+    CustomerTypeId INT NULL,
+    IsStockist BOOL NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS EmployeeLeave (
+    EmployeeLeaveId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    EmployeeId BIGINT NOT NULL,
+    StartDate DATE NOT NULL,
+    EndDate DATE NOT NULL,
+    LeaveStatus VARCHAR(50) NULL
+);
+
+CREATE TABLE IF NOT EXISTS HolidayMaster (
+    HolidayId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    HolidayName VARCHAR(100) NOT NULL,
+    HolidayDate DATE NOT NULL,
+    StateId BIGINT NOT NULL
+);

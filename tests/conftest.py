@@ -1,0 +1,35 @@
+# Helpers of the tests: they call the running service over HTTP as the app does, and read the database.
+import datetime
+import hashlib
+import json
+import re
+import subprocess
+import urllib.request
+
+BASE = "http://127.0.0.1:8080/"
+SALT = re.search(r'key="AuthSalt" value="([^"]*)"', open("web/Web.config").read()).group(1)
+
+
+def call(operation, payload, service="Service1"):
+    """POSTs the payload as the JSON string the app sends; returns the answer's list of rows."""
+    body = json.dumps(json.dumps(payload)).encode()
+    request = urllib.request.Request(BASE + service + ".svc/" + operation, body, {"Content-Type": "application/json"})
+    with urllib.request.urlopen(request, timeout=120) as response:
+        return json.loads(json.loads(response.read().decode()))
+
+
+def session(employee_id, login_id):
+    """The SessionID the service expects today for this login (Helper.Generate_N_Validate_Session)."""
+    text = "%s|%s|%s|%s" % (employee_id, login_id, SALT, datetime.date.today().strftime("%d%m%Y"))
+    return hashlib.sha512(text.encode()).hexdigest()
+
+
+def signed_in(employee_id, login_id, **fields):
+    """The fields of a signed-in call."""
+    return dict(EmployeeId=str(employee_id), SessionID=session(employee_id, login_id), DeviceID="device-1", **fields)
+
+
+def sql(query):
+    """Runs SQL on the service's database; returns the rows as lists of strings."""
+    out = subprocess.run(["mysql", "-N", "-B", "synolia", "-e", query], capture_output=True, text=True, check=True).stdout
+    return [line.split("\t") for line in out.splitlines()]
