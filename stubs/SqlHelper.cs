@@ -84,6 +84,19 @@ namespace SynoLia
                     {
                         cmd.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
                     }
+                    if (commandType == CommandType.StoredProcedure)
+                    {
+                        // A parameter the caller leaves out gets NULL, as a T-SQL parameter declared "= NULL" does.
+                        MySqlCommand declared = new MySqlCommand(commandText, conn) { CommandType = CommandType.StoredProcedure };
+                        MySqlCommandBuilder.DeriveParameters(declared);
+                        foreach (MySqlParameter p in declared.Parameters)
+                        {
+                            if (!cmd.Parameters.Contains("@" + p.ParameterName) && !cmd.Parameters.Contains(p.ParameterName))
+                            {
+                                cmd.Parameters.AddWithValue(p.ParameterName, DBNull.Value);
+                            }
+                        }
+                    }
                 }
                 if (parameterValues != null)
                 {
