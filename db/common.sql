@@ -14,7 +14,7 @@ DROP PROCEDURE IF EXISTS Notification_Details_Save;
 DELIMITER //
 CREATE PROCEDURE EmployeeMaster_Get_ParentEmployeeId(IN EmployeeId BIGINT)
 BEGIN
-    SELECT IFNULL(e.ParentEmployeeId, 0) FROM EmployeeMaster e WHERE e.EmployeeId = EmployeeId;
+    SELECT IFNULL(e.ParentEmployeeId, 0) AS ParentEmployeeId FROM EmployeeMaster e WHERE e.EmployeeId = EmployeeId;
 END //
 
 -- MessageId 0 adds a message; another id updates that one.
