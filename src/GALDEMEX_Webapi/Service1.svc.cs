@@ -644,7 +644,7 @@ namespace SynoLia
                             if (tourStatus == 2)
                             {
                                 tourReachedTime = DateTime.Now;
-                                string latLong = Convert.ToString(SqlHelper.ExecuteScalar(connString, "Visit_Detail_Latitude_Longitude_From_APP_Get_TourStart_LatLong_By_TourPlanDetailId", tourPlanDetailId));
+                                string latLong = Convert.ToString(SqlHelper.ExecuteScalar(connString, "Visit_Detail_LatLong_From_APP_Get_TourStart_By_TourPlanDetailId", tourPlanDetailId));
                                 if (latLong.Length > 0)
                                 {
                                     string[] latLongParts = latLong.Split('|');
@@ -677,7 +677,7 @@ namespace SynoLia
                                             long peopleId = Convert.ToInt64(peopleIds[i].Split('-')[0]);
                                             if (tourStatus == 4)
                                             {
-                                                   SqlHelper.ExecuteNonQuery(connString, "Visit_Detail_Latitude_Longitude_From_APP_Update_Meeting_Status_4_JointFieldWork", tourplanDetailIds1, peopleId);
+                                                   SqlHelper.ExecuteNonQuery(connString, "Visit_Detail_LatLong_Update_Meeting_Status_4_JointFieldWork", tourplanDetailIds1, peopleId);
                                             }
 
                                         }
