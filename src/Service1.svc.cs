@@ -203,7 +203,7 @@ namespace SynoLia
                     {
                         if (dsBusinessPartner.Tables[0].Rows.Count > 0)
                         {
-                            if (Convert.ToBoolean(dsBusinessPartner.Tables[0].Rows[0]["IsFirstTimeLogin"]))
+                            if (!Convert.ToBoolean(dsBusinessPartner.Tables[0].Rows[0]["IsFirstTimeLogin"]))
                             {
                                 if (Convert.ToString(dsBusinessPartner.Tables[0].Rows[0]["Password"]).Trim() == clearPassword)
                                 {
