@@ -623,7 +623,7 @@ namespace SynoLia
                             if (VisitStatus == 2)
                             {
                                 TourReachedDestinationDateTime = DateTime.Now;
-                                string LatAndLong = Convert.ToString(SqlHelper.ExecuteScalar(connString, "Visit_Detail_Latitude_Longitude_From_APP_Get_TourStart_LatLong_By_TourPlanDetailId", TourPlanDetailId));
+                                string LatAndLong = Convert.ToString(SqlHelper.ExecuteScalar(connString, "Visit_Detail_LatLong_From_APP_Get_TourStart_By_TourPlanDetailId", TourPlanDetailId));
                                 if (LatAndLong.Length > 0)
                                 {
                                     string[] ind = LatAndLong.Split('|');                                    TourPlanDetailStartLatitude = ind[0];

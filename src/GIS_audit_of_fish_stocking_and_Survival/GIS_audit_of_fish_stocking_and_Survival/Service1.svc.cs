@@ -505,7 +505,7 @@ namespace SynoLia
                             object[] paramterValues = { TourPlanId };
                             arParms0 = new List<SqlParameter>();
                             arParms0 = SqlHelper.Set_SQL_Parameters(paramterNames, paramterValues);
-                            DataSet dsTourPlanDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense", arParms0.ToArray());
+                            DataSet dsTourPlanDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense", arParms0.ToArray());
                             if (dsTourPlanDetail.Tables.Count > 0 && dsTourPlanDetail.Tables[0].Rows.Count > 0)
                             {
                                 foreach (DataRow drTourPlanDetail in dsTourPlanDetail.Tables[0].Rows)
@@ -697,7 +697,7 @@ namespace SynoLia
             {
 
                 bool IsFinish = true;
-                DataSet dsTPDetails = SqlHelper.ExecuteDataset(connectionString, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense", TourPlanId);
+                DataSet dsTPDetails = SqlHelper.ExecuteDataset(connectionString, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense", TourPlanId);
                 if (dsTPDetails.Tables[0].Rows.Count > 0)
                 {
                     foreach (DataRow dr in dsTPDetails.Tables[0].Rows)
