@@ -400,7 +400,7 @@ namespace SynoLia
                             {
                                 byteDe = Convert.FromBase64String(InvoiceImage);
                                 filename = OrderId + "_" + EmployeeId.ToString() + ".jpg";
-                                System.IO.File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath("~/invoiceImages/" + filename), byteDe);
+                                System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "invoiceImages", filename), byteDe);
                             }
                             DateTime indianDteTime = Helper.getIndianTime();
                          

@@ -655,7 +655,7 @@ namespace SynoLia
 
         public static DateTime getIndianTime()
         {
-            TimeZoneInfo indianZone = TimeZoneInfo.FindSystemTimeZoneById("India Standard Time");
+            TimeZoneInfo indianZone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Unix ? "Asia/Kolkata" : "India Standard Time");
 
             DateTime dIndiandtime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, indianZone);
             return dIndiandtime;
