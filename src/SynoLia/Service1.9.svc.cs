@@ -332,7 +332,7 @@ namespace SynoLia
                                                     savedRecords.Add("BusinessPartnerId", _dr["BusinessPartnerId"] == DBNull.Value ? "" : _dr["BusinessPartnerId"]);
                                                     savedRecords.Add("FirstName", _dr["FirstName"] == DBNull.Value ? "" : _dr["FirstName"]);
                                                     savedRecords.Add("LastName", _dr["LastName"] == DBNull.Value ? "" : _dr["LastName"]);
-                                                    savedRecords.Add("BusinessName", _dr["LastName"] == DBNull.Value ? "" : _dr["LastName"]);
+                                                    savedRecords.Add("BusinessName", _dr["BusinessName"] == DBNull.Value ? "" : _dr["BusinessName"]);
                                                     savedRecords.Add("CustomerTypeId", _dr["CustomerTypeId"] == DBNull.Value ? "" : _dr["CustomerTypeId"]);
                                                     savedRecords.Add("AreaName", _dr["AreaName"] == DBNull.Value ? _dr["StateName"] : _dr["AreaName"]);
                                                     savedRecords.Add("TourPlanId", savedTourPlanId.ToString());

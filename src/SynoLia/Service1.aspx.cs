@@ -469,7 +469,7 @@ namespace SynoLia
                                 foreach (DataRow drData in dsMonth.Tables[0].Rows)
                                 {
                                     dictResponseData = new Dictionary<string, object>();
-                                    dictResponseData.Add("TourPlanDate", drData["TourPlanDate"] == DBNull.Value ? "" : Convert.ToDateTime(drData["TourPlanDate"]).ToString("dd /MM/yyyy"));
+                                    dictResponseData.Add("TourPlanDate", drData["TourPlanDate"] == DBNull.Value ? "" : Convert.ToDateTime(drData["TourPlanDate"]).ToString("dd/MM/yyyy"));
                                     dictResponseData.Add("BusinessPartnerCount", drData["BusinessPartnerCount"] == DBNull.Value ? "" : Convert.ToString(drData["BusinessPartnerCount"]));
                                     dictResponseData.Add("TourPlanName", drData["TourPlanName"] == DBNull.Value ? "" : Convert.ToString(drData["TourPlanName"]));
                                     dictResponseData.Add("TourPlanId", drData["TourPlanId"] == DBNull.Value ? "" : Convert.ToString(drData["TourPlanId"]));
@@ -621,7 +621,7 @@ namespace SynoLia
                                 object[] arrParamOb2 = new object[] { tourPlanId, isApproved, bmEmployeeId, parentEmployeeId };
                                 objSqls = new List<SqlParameter>();
                                 objSqls = SqlHelper.Set_SQL_Parameters(arrParam2, arrParamOb2);
-                                SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "TourPlan_Detail_Update_ApprovalStatus_by_ParentEmployeeId_By_TourPlanId", objSqls.ToArray());
+                                SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "TourPlan_Detail_Update_ApprovalStatus_By_Parent_By_TourPlanId", objSqls.ToArray());
                             }
 
                             dictResponseData = new Dictionary<string, object>();
