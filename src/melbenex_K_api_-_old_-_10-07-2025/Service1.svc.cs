@@ -689,7 +689,7 @@ namespace SynoLia
                             {
                                 ProfileImageBytes = System.Convert.FromBase64String(ProfilePhoto);
                                 ProfilePhotoName = FirstName + "_" + LastName + "_" + EmployeeId.ToString() + ".jpg";
-                                string profilePhotoFolder = Path.GetFullPath(System.Web.Hosting.HostingEnvironment.MapPath("~/profile-photo/"));
+                                string profilePhotoFolder = Path.GetFullPath(Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "profile-photo/"));
                                 if (!profilePhotoFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
                                     profilePhotoFolder += Path.DirectorySeparatorChar;
                                 string profilePhotoPath = Path.GetFullPath(Path.Combine(profilePhotoFolder, ProfilePhotoName));

@@ -1,0 +1,328 @@
+-- Masters (states, cities, areas, territories, stockists, meeting options), the product catalogue and the
+-- employee's profile update. (The business-partner sign-in check is in login.sql, the partner's read and save in orders.sql.)
+
+-- Columns and tables of this part.
+ALTER TABLE CityAreaMaster ADD COLUMN IF NOT EXISTS PinCode VARCHAR(20) NULL;
+
+CREATE TABLE IF NOT EXISTS AreaTerritoryMaster (
+    AreaTerritoryId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    AreaTerritoryName VARCHAR(200) NOT NULL,
+    FromCityAreaId BIGINT NULL,
+    ToCityAreaId BIGINT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS BMMeetingOptions (
+    BMMeetingOptionsId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    OptionName VARCHAR(200) NOT NULL,
+    IsActive BOOL NOT NULL DEFAULT 1
+);
+
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS StockistCode VARCHAR(50) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS Address1 VARCHAR(500) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS Address2 VARCHAR(500) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS Address3 VARCHAR(500) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS MobileNo VARCHAR(20) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS HeadQuater VARCHAR(100) NULL;
+ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS CreatedDateTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP;
+
+ALTER TABLE ProductBrand ADD COLUMN IF NOT EXISTS CategoryId BIGINT NULL;
+ALTER TABLE ProductBrand ADD COLUMN IF NOT EXISTS SubCategoryId BIGINT NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS ProductCode VARCHAR(50) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS ProductDescription VARCHAR(1000) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS Pack VARCHAR(100) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS GST DECIMAL(18,2) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS NetPrice DECIMAL(18,2) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS DiscountApplicable DECIMAL(18,2) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS VideoLink VARCHAR(500) NULL;
+ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS SpecialSchemeApplicable VARCHAR(200) NULL;
+ALTER TABLE SchemeProduct ADD COLUMN IF NOT EXISTS FreeQuantity INT NOT NULL DEFAULT 0;
+
+-- A business partner's login row (its password), written by BusinessPartner_Login_Save.
+CREATE TABLE IF NOT EXISTS BusinessPartnerLogin (
+    BusinessPartnerLoginId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    BusinessPartnerId BIGINT NOT NULL UNIQUE,
+    Password VARCHAR(200) NULL,
+    Remark VARCHAR(500) NULL,
+    IsActive BOOL NOT NULL DEFAULT 1,
+    CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE IF NOT EXISTS ProductWishlist (
+    ProductWishlistId BIGINT AUTO_INCREMENT PRIMARY KEY,
+    BusinessPartnerId BIGINT NOT NULL,
+    EmployeeId BIGINT NULL,
+    TourPlanDetailId BIGINT NULL,
+    ProductId BIGINT NOT NULL,
+    CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS MiddleName VARCHAR(100) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS Gender VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS DateOfBirth DATE NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS MaritalStatus VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS BloodGroup VARCHAR(10) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS SpouseName VARCHAR(100) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS Qualification VARCHAR(100) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS AadharCardNo VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS DateOfJoining DATE NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS DateOfResignation DATE NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS LastDateOfWork DATE NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS OfficialEmailId VARCHAR(200) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS PrimaryVehicleDetail VARCHAR(200) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS ContactNo VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS Address1 VARCHAR(500) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS Address2 VARCHAR(500) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS PinCode VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS CityAreaId BIGINT NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS OtherEmailId VARCHAR(200) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS PanCardNo VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS BankName VARCHAR(100) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS BankBranch VARCHAR(100) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS BankAccountNo VARCHAR(50) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS IFSCCode VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS EmergencyContactNo VARCHAR(20) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS UANPFNo VARCHAR(50) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS Remark VARCHAR(500) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS TotalExperience VARCHAR(50) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS LastCompany VARCHAR(200) NULL;
+ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS LastDesignation VARCHAR(100) NULL;
+
+-- Places.
+DROP PROCEDURE IF EXISTS StateMaster_Get_4_APP;
+DELIMITER //
+-- Active states; StateId 0 gives all of them.
+CREATE PROCEDURE StateMaster_Get_4_APP(IN StateId BIGINT)
+BEGIN
+    SELECT s.StateId, s.StateName, s.IsActive AS Status
+    FROM StateMaster s
+    WHERE s.IsActive = 1 AND (IFNULL(StateId, 0) = 0 OR s.StateId = StateId)
+    ORDER BY s.StateName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS CityMaster_Get_By_StateId;
+DELIMITER //
+CREATE PROCEDURE CityMaster_Get_By_StateId(IN StateId BIGINT)
+BEGIN
+    SELECT c.CityId, c.CityName, c.StateId, c.IsActive AS Status
+    FROM CityMaster c
+    WHERE c.StateId = StateId AND c.IsActive = 1
+    ORDER BY c.CityName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS CityAreaMaster_Get_By_CityId;
+DELIMITER //
+CREATE PROCEDURE CityAreaMaster_Get_By_CityId(IN CityId BIGINT)
+BEGIN
+    SELECT a.CityAreaId, a.CityAreaName AS AreaName, a.PinCode, a.CityId, a.IsActive AS Status
+    FROM CityAreaMaster a
+    WHERE a.CityId = CityId AND a.IsActive = 1
+    ORDER BY a.CityAreaName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS AreaTerritoryMaster_Get_By_Area;
+DELIMITER //
+-- Territories that start or end at the area.
+CREATE PROCEDURE AreaTerritoryMaster_Get_By_Area(IN CityAreaId BIGINT)
+BEGIN
+    SELECT t.AreaTerritoryId, t.AreaTerritoryName, t.FromCityAreaId, t.ToCityAreaId, t.IsActive AS Status
+    FROM AreaTerritoryMaster t
+    WHERE t.IsActive = 1 AND (t.FromCityAreaId = CityAreaId OR t.ToCityAreaId = CityAreaId)
+    ORDER BY t.AreaTerritoryName;
+END //
+DELIMITER ;
+
+-- Stockists and meeting options.
+DROP PROCEDURE IF EXISTS StockistMaster_Get_4_App;
+DELIMITER //
+-- Active stockists of the employee (StockistId 0: all of them).
+CREATE PROCEDURE StockistMaster_Get_4_App(IN StockistId BIGINT, IN EmployeeId BIGINT)
+BEGIN
+    SELECT s.StockistId, s.StockistCode, s.StockistName, s.Address1, s.Address2, s.Address3, s.MobileNo,
+           s.CityId, c.CityName, s.EmployeeId, s.HeadQuater, s.CreatedDateTime, c.CityName AS AreaName, st.StateName
+    FROM StockistMaster s
+    LEFT JOIN CityMaster c ON c.CityId = s.CityId
+    LEFT JOIN StateMaster st ON st.StateId = c.StateId
+    WHERE s.IsActive = 1 AND s.EmployeeId = EmployeeId AND (IFNULL(StockistId, 0) = 0 OR s.StockistId = StockistId)
+    ORDER BY s.StockistName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS StockistMaster_Get_4_App_HQs;
+DELIMITER //
+-- Active stockists of the employee's headquarters (StockistId 0: all of them).
+CREATE PROCEDURE StockistMaster_Get_4_App_HQs(IN StockistId BIGINT, IN EmployeeId BIGINT)
+BEGIN
+    SELECT s.StockistId, s.StockistCode, s.StockistName, s.Address1, s.Address2, s.Address3, s.MobileNo,
+           s.CityId, c.CityName, s.EmployeeId, s.HeadQuater, s.CreatedDateTime
+    FROM StockistMaster s
+    JOIN EmployeeMaster e ON e.EmployeeId = EmployeeId AND s.HeadQuater = e.HeadQuater
+    LEFT JOIN CityMaster c ON c.CityId = s.CityId
+    WHERE s.IsActive = 1 AND (IFNULL(StockistId, 0) = 0 OR s.StockistId = StockistId)
+    ORDER BY s.StockistName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS BM_Meeting_Option_Get;
+DELIMITER //
+CREATE PROCEDURE BM_Meeting_Option_Get(IN BMMeetingOptionsId BIGINT)
+BEGIN
+    SELECT o.BMMeetingOptionsId, o.OptionName, o.IsActive AS Status
+    FROM BMMeetingOptions o
+    WHERE IFNULL(BMMeetingOptionsId, 0) = 0 OR o.BMMeetingOptionsId = BMMeetingOptionsId
+    ORDER BY o.BMMeetingOptionsId;
+END //
+DELIMITER ;
+
+-- Catalogue.
+DROP PROCEDURE IF EXISTS ProductCategory_Get;
+DELIMITER //
+CREATE PROCEDURE ProductCategory_Get(IN CategoryId BIGINT)
+BEGIN
+    SELECT c.CategoryId, c.CategoryName, c.IsActive AS Status
+    FROM ProductCategory c
+    WHERE IFNULL(CategoryId, 0) = 0 OR c.CategoryId = CategoryId
+    ORDER BY c.CategoryName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductSubcategory_Get_By_CategoryId;
+DELIMITER //
+CREATE PROCEDURE ProductSubcategory_Get_By_CategoryId(IN CategoryId BIGINT)
+BEGIN
+    SELECT s.SubCategoryId, s.CategoryId, s.SubCategoryName AS subCategoryName, s.IsActive AS Status
+    FROM ProductSubCategory s
+    WHERE s.CategoryId = CategoryId
+    ORDER BY s.SubCategoryName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductSubcategory_Get_All;
+DELIMITER //
+CREATE PROCEDURE ProductSubcategory_Get_All()
+BEGIN
+    SELECT s.SubCategoryId, s.CategoryId, s.SubCategoryName AS subCategoryName, s.IsActive AS Status
+    FROM ProductSubCategory s
+    ORDER BY s.SubCategoryName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductBrand_Get_Filter_by_Category_SubCategory_Telrimex;
+DELIMITER //
+-- Brands of the category and sub-category (0: any).
+CREATE PROCEDURE ProductBrand_Get_Filter_by_Category_SubCategory_Telrimex(IN CategoryId BIGINT, IN SubCategoryId BIGINT)
+BEGIN
+    SELECT b.BrandId AS ProductBrandId, b.BrandName, b.IsActive AS Status, b.CategoryId, b.SubCategoryId,
+           c.CategoryName, s.SubCategoryName
+    FROM ProductBrand b
+    LEFT JOIN ProductCategory c ON c.CategoryId = b.CategoryId
+    LEFT JOIN ProductSubCategory s ON s.SubCategoryId = b.SubCategoryId
+    WHERE (IFNULL(CategoryId, 0) = 0 OR b.CategoryId = CategoryId)
+      AND (IFNULL(SubCategoryId, 0) = 0 OR b.SubCategoryId = SubCategoryId)
+    ORDER BY b.BrandName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductBrand_Get_Filter_by_Category_SubCategory_Koffice;
+DELIMITER //
+CREATE PROCEDURE ProductBrand_Get_Filter_by_Category_SubCategory_Koffice(IN CategoryId BIGINT, IN SubCategoryId BIGINT)
+BEGIN
+    CALL ProductBrand_Get_Filter_by_Category_SubCategory_Telrimex(CategoryId, SubCategoryId);
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductMaster_Get;
+DELIMITER //
+-- One product (ProductId 0: all of them).
+CREATE PROCEDURE ProductMaster_Get(IN ProductId BIGINT)
+BEGIN
+    SELECT p.ProductId, p.ProductCode, p.ProductName, p.ProductDescription, p.Pack, p.GST, p.MRP, p.PTR,
+           p.CategoryId, p.SubCategoryId, p.BrandId, p.IsActive AS Status
+    FROM ProductMaster p
+    WHERE IFNULL(ProductId, 0) = 0 OR p.ProductId = ProductId
+    ORDER BY p.ProductName;
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductMaster_Get_Telrimex;
+DELIMITER //
+CREATE PROCEDURE ProductMaster_Get_Telrimex(IN ProductId BIGINT)
+BEGIN
+    CALL ProductMaster_Get(ProductId);
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductMaster_Get_Koffice;
+DELIMITER //
+CREATE PROCEDURE ProductMaster_Get_Koffice(IN ProductId BIGINT)
+BEGIN
+    CALL ProductMaster_Get(ProductId);
+END //
+DELIMITER ;
+
+DROP PROCEDURE IF EXISTS ProductMaster_Get_By_CategoryId_SubCategoryId_BrandId;
+DELIMITER //
+-- Active products of the category, sub-category and brand (NULL: any) whose name holds the keyword,
+-- with the first running scheme that offers them and whether the business partner has them in the wish list.
+CREATE PROCEDURE ProductMaster_Get_By_CategoryId_SubCategoryId_BrandId(IN CategoryId BIGINT, IN SubCategoryId BIGINT, IN BrandId BIGINT,
+    IN SearchKeyword VARCHAR(200), IN BusinessPartnerId VARCHAR(50))
+BEGIN
+    SELECT p.ProductId, p.ProductCode, p.ProductName, p.ProductDescription, p.Pack,
+           IFNULL(p.MRP, 0) AS MRP, IFNULL(p.PTR, 0) AS PTR, IFNULL(p.NetPrice, IFNULL(p.PTR, 0)) AS NetPrice,
+           IFNULL(p.DiscountApplicable, 0) AS DiscountApplicable, p.VideoLink,
+           c.CategoryName, s.SubCategoryName AS subCategoryName, b.BrandName, p.GST,
+           sm.SchemeName, sp.Quantity, sp.FreeQuantity, sm.EndDate AS ValidDate, p.SpecialSchemeApplicable,
+           EXISTS (SELECT 1 FROM ProductWishlist w WHERE w.ProductId = p.ProductId AND w.BusinessPartnerId = BusinessPartnerId) AS IsWishlist
+    FROM ProductMaster p
+    LEFT JOIN ProductCategory c ON c.CategoryId = p.CategoryId
+    LEFT JOIN ProductSubCategory s ON s.SubCategoryId = p.SubCategoryId
+    LEFT JOIN ProductBrand b ON b.BrandId = p.BrandId
+    LEFT JOIN SchemeProduct sp ON sp.SchemeProductId = (
+        SELECT MIN(x.SchemeProductId) FROM SchemeProduct x JOIN SchemeMaster y ON y.SchemeId = x.SchemeId
+        WHERE x.ProductId = p.ProductId AND y.IsActive = 1 AND (y.EndDate IS NULL OR y.EndDate >= CURDATE()))
+    LEFT JOIN SchemeMaster sm ON sm.SchemeId = sp.SchemeId
+    WHERE p.IsActive = 1
+      AND (CategoryId IS NULL OR p.CategoryId = CategoryId)
+      AND (SubCategoryId IS NULL OR p.SubCategoryId = SubCategoryId)
+      AND (BrandId IS NULL OR p.BrandId = BrandId)
+      AND (IFNULL(SearchKeyword, '') = '' OR p.ProductName LIKE CONCAT('%', SearchKeyword, '%'))
+    ORDER BY p.ProductName;
+END //
+DELIMITER ;
+
+-- Business partners.
+-- Employees.
+DROP PROCEDURE IF EXISTS Employee_Profile_Update;
+DELIMITER //
+-- Updates the employee's own profile; a blank photo name keeps the photo the employee has.
+CREATE PROCEDURE Employee_Profile_Update(IN EmployeeId BIGINT, IN FirstName VARCHAR(100), IN MiddleName VARCHAR(100),
+    IN LastName VARCHAR(100), IN Gender VARCHAR(20), IN DateOfBirth DATE, IN MaritalStatus VARCHAR(20), IN BloodGroup VARCHAR(10),
+    IN SpouseName VARCHAR(100), IN Qualification VARCHAR(100), IN AadharCardNo VARCHAR(20), IN DateOfJoining DATE,
+    IN DateOfResignation DATE, IN LastDateOfWork DATE, IN OfficialEmailId VARCHAR(200), IN PrimaryVehicleDetail VARCHAR(200),
+    IN ContactNo VARCHAR(20), IN Address1 VARCHAR(500), IN Address2 VARCHAR(500), IN StateId VARCHAR(20), IN CityId VARCHAR(20),
+    IN PinCode VARCHAR(20), IN CityAreaId VARCHAR(20), IN OtherEmailId VARCHAR(200), IN PanCardNo VARCHAR(20),
+    IN BankName VARCHAR(100), IN BankBranch VARCHAR(100), IN BankAccountNo VARCHAR(50), IN IFSCCode VARCHAR(20),
+    IN EmergencyContactNo VARCHAR(20), IN UANPFNo VARCHAR(50), IN Remark VARCHAR(500), IN TotalExperience VARCHAR(50),
+    IN LastCompany VARCHAR(200), IN LastDesignation VARCHAR(100), IN ProfilePhoto VARCHAR(200))
+BEGIN
+    UPDATE EmployeeMaster e SET
+        e.FirstName = FirstName, e.MiddleName = MiddleName, e.LastName = LastName, e.Gender = Gender,
+        e.DateOfBirth = DateOfBirth, e.MaritalStatus = MaritalStatus, e.BloodGroup = BloodGroup, e.SpouseName = SpouseName,
+        e.Qualification = Qualification, e.AadharCardNo = AadharCardNo, e.DateOfJoining = DateOfJoining,
+        e.DateOfResignation = DateOfResignation, e.LastDateOfWork = LastDateOfWork, e.OfficialEmailId = OfficialEmailId,
+        e.PrimaryVehicleDetail = PrimaryVehicleDetail, e.ContactNo = ContactNo, e.MobileNo = ContactNo,
+        e.Address1 = Address1, e.Address2 = Address2,
+        e.StateId = CAST(NULLIF(StateId, '') AS UNSIGNED), e.CityId = CAST(NULLIF(CityId, '') AS UNSIGNED),
+        e.PinCode = PinCode, e.CityAreaId = CAST(NULLIF(CityAreaId, '') AS UNSIGNED), e.OtherEmailId = OtherEmailId,
+        e.PanCardNo = PanCardNo, e.BankName = BankName, e.BankBranch = BankBranch, e.BankAccountNo = BankAccountNo,
+        e.IFSCCode = IFSCCode, e.EmergencyContactNo = EmergencyContactNo, e.UANPFNo = UANPFNo, e.Remark = Remark,
+        e.TotalExperience = TotalExperience, e.LastCompany = LastCompany, e.LastDesignation = LastDesignation,
+        e.ProfilePhoto = IF(IFNULL(ProfilePhoto, '') = '', e.ProfilePhoto, ProfilePhoto)
+    WHERE e.EmployeeId = EmployeeId;
+    SELECT ROW_COUNT();
+END //
+DELIMITER ;
