@@ -2,12 +2,13 @@
 import datetime
 import hashlib
 import json
+import os
 import re
 import subprocess
 import urllib.request
 
 BASE = "http://127.0.0.1:8080/"
-SALT = re.search(r'key="AuthSalt" value="([^"]*)"', open("web/Web.config").read()).group(1)
+SALT = re.search(r'key="AuthSalt" value="([^"]*)"', open(os.path.join(os.path.dirname(__file__), "..", "web", "Web.config")).read()).group(1)
 
 
 def call(operation, payload, service="Service1"):

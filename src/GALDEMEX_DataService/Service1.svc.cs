@@ -34,7 +34,7 @@ namespace SynoLia
 
             try
             {
-                System.IO.File.WriteAllText(System.Web.Hosting.HostingEnvironment.MapPath("~/imagestring/Feedback_request.txt"), requestData);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "imagestring/Feedback_request.txt"), requestData);
                 DataSet jData = Helper.convertJsonStringToDataSet(requestData);
                 if (jData.Tables[0].Rows.Count > 0)
                 {
@@ -89,7 +89,7 @@ namespace SynoLia
                             {
                                 byte[] imageData = Convert.FromBase64String(FeedBackImage);
                                 imagePath = DateTime.Now.ToString("ddMMyyyyhhmmss") + ".jpg";
-                                System.IO.File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath("~/feedback-image/" + imagePath), imageData);
+                                System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "feedback-image/" + imagePath), imageData);
                                 imagePath = sProfileDomainName + "feedback-image/" + imagePath;
                             }
 

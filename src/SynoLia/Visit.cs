@@ -78,7 +78,7 @@ namespace SynoLia
                                 byte[] imageBytes = null;
                                 imageBytes = Convert.FromBase64String(sRetailerPhoto);
                                 fileName = sTourPlanDetailId + "_" + Convert.ToString(sEmployeeId) + "_" + Helper.Format_Image_Name(sRetailerPhotoname) + ".jpg";
-                                System.IO.File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath(@"~/pobPhotos/" + fileName), imageBytes);
+                                System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, @"pobPhotos/" + fileName), imageBytes);
                             }
 
                             string[] paramList1 = new[] { "@TourPlanDetailId", "@RetailerPhotoName", "@EmployeeId", "@PhotoType" };

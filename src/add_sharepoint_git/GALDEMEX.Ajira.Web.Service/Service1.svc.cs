@@ -450,7 +450,7 @@ namespace SynoLia
 
                                 imageName = tourPlanId.ToString() + "_" + expenseTypeId.ToString() + "_" + employeeId.ToString() + ".jpg";
 
-                                File.WriteAllBytes(System.Web.Hosting.HostingEnvironment.MapPath("~/expense-type/" + imageName), imageBytes);
+                                File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "expense-type/" + imageName), imageBytes);
                             }
 
                             string[] paramName1 = { "@TourPlanOtherExpenseId", "@TourPlanId", "@ExpenseTypeId", "@RecieptNo", "@ExpenseAmount", "@Remark", "@ExpenseRecieptImageName", "@TravelType", "@TravelMode" };
