@@ -470,9 +470,11 @@ END //
 CREATE PROCEDURE TerritoryMarketBusinessPartner_Get(IN TerritoryMarketDetailId BIGINT)
 BEGIN
     SELECT v.BusinessPartnerId, v.FirstName, v.LastName, v.BusinessName, v.CustomerTypeId, v.AreaName, v.StateName, v.BMId,
-           v.IsApproved, mb.IsStockist, mb.TerritoryMarketDetailId
+           v.IsApproved, mb.IsStockist, mb.TerritoryMarketDetailId, bp.BusinessPartnerCode AS Code, ct.CustomerTypeName
     FROM TerritoryMarketBusinessPartner mb
     JOIN TourPlanPartnerView v ON v.BusinessPartnerId = mb.BusinessPartnerId
+    JOIN BusinessPartnerMaster bp ON bp.BusinessPartnerId = mb.BusinessPartnerId
+    LEFT JOIN CustomerType ct ON ct.CustomerTypeId = v.CustomerTypeId
     WHERE mb.TerritoryMarketDetailId = TerritoryMarketDetailId;
 END //
 

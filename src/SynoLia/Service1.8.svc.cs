@@ -57,7 +57,7 @@ namespace SynoLia
                         {
                             #region By TourPlanId
                             param = SqlHelper.Set_SQL_Parameters(new string[] { "@TourPlanId", "@EmployeeId" }, new object[] { TourPlanId, BMEmployeeId });
-                            DataSet dDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense_v2", param.ToArray());
+                            DataSet dDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense_v2", param.ToArray());
                             if (dDetail.Tables.Count > 0 && dDetail.Tables[0].Rows.Count > 0)
                             {
                                 foreach (DataRow row1 in dDetail.Tables[0].Rows)
