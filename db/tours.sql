@@ -465,10 +465,10 @@ BEGIN
     ORDER BY o.TourPlanOtherExpenseId;
 END //
 
--- The claim of the plan's expenses; no approval of a claim is recorded (TourPlanExpense holds none), so IsApproved is 0.
+-- The claim of the plan's expenses and the parent's approval of it (TourPlanExpense.IsApproved, added in tours_v2.sql).
 CREATE PROCEDURE TourPlan_Expense_get_By_TourplanId(IN TourPlanId BIGINT)
 BEGIN
-    SELECT e.TourplanExpenseId, e.EmployeeId, e.TourPlanId, e.TotalExpense, e.IsClaimed, 0 AS IsApproved, e.DailyAllowance, e.Fare
+    SELECT e.TourplanExpenseId, e.EmployeeId, e.TourPlanId, e.TotalExpense, e.IsClaimed, e.IsApproved, e.DailyAllowance, e.Fare
     FROM TourPlanExpense e
     WHERE e.TourPlanId = TourPlanId
     ORDER BY e.TourplanExpenseId DESC;

@@ -449,3 +449,6 @@ BEGIN
     SELECT x.TourPlanDetailEmployeeId FROM TourPlanDetailEmployee x WHERE x.TourPlanDetailId = TourPlanDetailId AND x.EmployeeId = EmployeeId;
 END //
 DELIMITER ;
+
+-- The parent's approval of a claim (1 approved, 2 rejected), set by TourPlan_Expense_Approved_From_App (expenses.sql).
+ALTER TABLE TourPlanExpense ADD COLUMN IF NOT EXISTS IsApproved INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS ApprovedAmount DECIMAL(18,2) NULL, ADD COLUMN IF NOT EXISTS ApprovedBy BIGINT NULL, ADD COLUMN IF NOT EXISTS ApprovalRemark VARCHAR(500) NULL;

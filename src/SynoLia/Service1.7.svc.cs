@@ -81,7 +81,7 @@ namespace SynoLia
                                     jList.Add("TourPlanDate", Convert.ToDateTime(dRow["TourPlanDate"]).ToString("dd/MM/yyyy"));
                                     jList.Add("BusinessPartnerCount", Convert.ToInt16(dRow["BusinessPartnerCount"]));
                                     jList.Add("TourPlanName", Convert.ToString(dRow["TourPlanName"]));
-                                    jList.Add("TourPlanId", Convert.ToString(dRow["TourPlanName"]));
+                                    jList.Add("TourPlanId", Convert.ToString(dRow["TourPlanId"]));
                                     jList.Add("TourPlanType", Convert.ToString(dRow["TourPlanType"]));
                                     jList.Add("OtherFieldWorkName", Convert.ToString(dRow["OtherFieldWorkName"]));
                                     jList.Add("OtherFieldWorkRemark", Convert.ToString(dRow["OtherFieldWorkRemark"]));
@@ -160,7 +160,7 @@ namespace SynoLia
 
                 bool blnFound = false;
 
-                DataSet dset = SqlHelper.ExecuteDataset(connectionString, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense_v2",
+                DataSet dset = SqlHelper.ExecuteDataset(connectionString, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense_v2",
                     TourPlanId, EmployeeId);
 
                 if (dset.Tables[0].Rows.Count > 0)
@@ -281,7 +281,7 @@ namespace SynoLia
                             object[] arValue1 = new object[] { TourPlanId, employeeId };
                             colSqlParameters = new List<SqlParameter>();
                             colSqlParameters = SqlHelper.Set_SQL_Parameters(arParam1, arValue1);
-                            DataSet dsetTpDetails = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense_v2", colSqlParameters.ToArray());
+                            DataSet dsetTpDetails = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense_v2", colSqlParameters.ToArray());
                             if (dsetTpDetails.Tables.Count > 0 && dsetTpDetails.Tables[0].Rows.Count > 0)
                             {
                                 foreach (DataRow dR in dsetTpDetails.Tables[0].Rows)

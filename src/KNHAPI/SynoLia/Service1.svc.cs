@@ -259,7 +259,7 @@ namespace SynoLia
 
                             lstSqlParameter = new List<System.Data.SqlClient.SqlParameter>();
                             lstSqlParameter = SqlHelper.Set_SQL_Parameters(sTourPlanParameterName, sTourPlanParameterValue);
-                            DataSet dsTourPlanDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_by_TourPlanId_4_Checking_IsMeetingFinish_4_ClaimExpense", lstSqlParameter.ToArray());
+                            DataSet dsTourPlanDetail = SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, "TourPlan_Detail_Get_IsMeetingFinish_4_ClaimExpense", lstSqlParameter.ToArray());
                             if (dsTourPlanDetail.Tables.Count > 0 && dsTourPlanDetail.Tables[0].Rows.Count > 0)
                             {
                                 foreach (DataRow drTourPlanDetail in dsTourPlanDetail.Tables[0].Rows)
