@@ -328,11 +328,12 @@ DROP PROCEDURE IF EXISTS Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise;
 DROP PROCEDURE IF EXISTS BM_Reports_Attendance_Statistics;
 DROP PROCEDURE IF EXISTS RM_Reports_Attendance_Statistics;
 DELIMITER //
--- An employee's leaves, StartDate as dd-MM-yyyy, LeaveCount the days they cover.
+-- An employee's leaves, StartDate as dd-MM-yyyy, LeaveCount the days they cover; StartDay, startMonth, iYear: the start's parts.
 CREATE PROCEDURE EmployeeLeave_Details_Get_By_EmployeeId(IN EmployeeId BIGINT)
 BEGIN
     SELECT l.EmployeeLeaveId, l.EmployeeId, DATE_FORMAT(l.StartDate, '%d-%m-%Y') AS StartDate,
-           DATE_FORMAT(l.EndDate, '%d-%m-%Y') AS EndDate, DATEDIFF(l.EndDate, l.StartDate) + 1 AS LeaveCount, l.LeaveStatus
+           DATE_FORMAT(l.EndDate, '%d-%m-%Y') AS EndDate, DATEDIFF(l.EndDate, l.StartDate) + 1 AS LeaveCount, l.LeaveStatus,
+           DAY(l.StartDate) AS StartDay, MONTH(l.StartDate) AS startMonth, YEAR(l.StartDate) AS iYear
     FROM EmployeeLeave l WHERE l.EmployeeId = EmployeeId ORDER BY l.StartDate;
 END //
 

@@ -283,7 +283,7 @@ namespace SynoLia
                                 int j = DTs.Month;
                                 int k = DTs.Year;
 
-                                DataSet dataset = SqlHelper.ExecuteDataset(connString, "TourVisitEmployeeBusinessPartnerCount_5Days_By_NSM_4_ZM_By_ZMEmployeeId", ZMEmployeeId, i, j, k);
+                                DataSet dataset = SqlHelper.ExecuteDataset(connString, "TourVisitEmployeeBusinessPartnerCount_5Days_By_NSM_4_ZM_By_ZMId", ZMEmployeeId, i, j, k);
 
                                 if ((dataset.Tables.Count > 0) && (dataset.Tables[0].Rows.Count > 0))
                                 {
@@ -311,7 +311,7 @@ namespace SynoLia
                                         //check if holiday
                                         if (isHoliday != DBNull.Value && Convert.ToInt32(isHoliday) > 0)
                                         {
-                                            DateTime selectedDate = new DateTime(i, j, k);
+                                            DateTime selectedDate = new DateTime(k, j, i);
                                             if (selectedDate.ToString("ddd") == "Sun")
                                             {
                                                 newRow.Add("Attendance", "WO");

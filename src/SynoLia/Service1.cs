@@ -420,7 +420,7 @@ namespace SynoLia
                             string strSearchText = Convert.ToString(dtRequestHeaderParams.Rows[0]["SearchText"]);
 
                             string[] arrSplit = strBusinessPartnerId.Split(',');
-                            DataSet dsUsers = SqlHelper.ExecuteDataset(connString, "BusinessPartnerMaster_Get_List_4_App_By_EmployeeId_4_FieldVisit_By_RMZM", Convert.ToInt64(strEmployeeId), strSearchText);
+                            DataSet dsUsers = SqlHelper.ExecuteDataset(connString, "BusinessPartnerMaster_Get_List_4_App_4_FieldVisit_By_RMZM", Convert.ToInt64(strEmployeeId), strSearchText);
                             if (dsUsers.Tables.Count > 0 && dsUsers.Tables[0].Rows.Count > 0)
                             {
                                 foreach (DataRow dr in dsUsers.Tables[0].Rows)
