@@ -326,3 +326,110 @@ BEGIN
     SELECT ROW_COUNT();
 END //
 DELIMITER ;
+
+-- Places found by name, or added (Helper.State_Id_Get_By_StateName and the city and area ones), and a partner's save.
+ALTER TABLE StateMaster ADD COLUMN IF NOT EXISTS StateCode VARCHAR(50) NULL;
+ALTER TABLE StateMaster ADD COLUMN IF NOT EXISTS CountryId INT NULL;
+ALTER TABLE CityMaster ADD COLUMN IF NOT EXISTS CityCode VARCHAR(50) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS MiddleName VARCHAR(100) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS RegistrationDate DATETIME NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS SchemeOpted BOOL NOT NULL DEFAULT 0;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS Phone2 VARCHAR(20) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS Address2 VARCHAR(500) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS Landmark VARCHAR(200) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS PinCode VARCHAR(20) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS AreaTerritoryId BIGINT NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS PANCardNo VARCHAR(50) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS DLNo VARCHAR(50) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS Remark VARCHAR(500) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS BusinessCapacity VARCHAR(100) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS Clasification VARCHAR(100) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS CreditDays VARCHAR(20) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS CreditLimit VARCHAR(20) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS SiteLocation VARCHAR(500) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS CaptureLocation VARCHAR(500) NULL;
+ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS SchemeId BIGINT NULL;
+
+DROP PROCEDURE IF EXISTS StateMaster_Get_StateId_By_StateName;
+DROP PROCEDURE IF EXISTS StateMaster_Save;
+DROP PROCEDURE IF EXISTS CityMaster_Get_CityId_By_CityName;
+DROP PROCEDURE IF EXISTS CityMaster_Save;
+DROP PROCEDURE IF EXISTS CityAreaMaster_Get_CityAreaId_By_CityAreaName_N_CityId;
+DROP PROCEDURE IF EXISTS CityAreaMaster_Save;
+DROP PROCEDURE IF EXISTS BusinessPartnerMaster_CheckDuplicate;
+DROP PROCEDURE IF EXISTS BusinessPartnerMaster_Save;
+DELIMITER //
+CREATE PROCEDURE StateMaster_Get_StateId_By_StateName(IN StateName VARCHAR(100))
+BEGIN
+    SELECT s.StateId FROM StateMaster s WHERE s.StateName = StateName LIMIT 1;
+END //
+
+CREATE PROCEDURE StateMaster_Save(IN StateId BIGINT, IN StateName VARCHAR(100), IN StateCode VARCHAR(50), IN CountryId INT, IN CreatedBy BIGINT)
+BEGIN
+    INSERT INTO StateMaster (StateName, StateCode, CountryId) VALUES (StateName, StateCode, CountryId);
+    SELECT LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE CityMaster_Get_CityId_By_CityName(IN CityName VARCHAR(100), IN StateId BIGINT)
+BEGIN
+    SELECT c.CityId FROM CityMaster c WHERE c.CityName = CityName AND c.StateId = StateId LIMIT 1;
+END //
+
+CREATE PROCEDURE CityMaster_Save(IN CityId BIGINT, IN CityName VARCHAR(100), IN CityCode VARCHAR(50), IN StateId BIGINT, IN CreatedBy BIGINT)
+BEGIN
+    INSERT INTO CityMaster (CityName, CityCode, StateId) VALUES (CityName, CityCode, StateId);
+    SELECT LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE CityAreaMaster_Get_CityAreaId_By_CityAreaName_N_CityId(IN CityAreaName VARCHAR(100), IN CityId BIGINT)
+BEGIN
+    SELECT a.CityAreaId FROM CityAreaMaster a WHERE a.CityAreaName = CityAreaName AND a.CityId = CityId LIMIT 1;
+END //
+
+CREATE PROCEDURE CityAreaMaster_Save(IN CityAreaId BIGINT, IN CityId BIGINT, IN CityAreaName VARCHAR(100), IN PinCode VARCHAR(20), IN CreatedBy BIGINT)
+BEGIN
+    INSERT INTO CityAreaMaster (CityId, CityAreaName, PinCode) VALUES (CityId, CityAreaName, PinCode);
+    SELECT LAST_INSERT_ID();
+END //
+
+-- Other partners with the same code, or with the same business name in the same state and city.
+CREATE PROCEDURE BusinessPartnerMaster_CheckDuplicate(IN BusinessPartnerId BIGINT, IN Code VARCHAR(50), IN BusinessName VARCHAR(200), IN StateId BIGINT, IN CityId BIGINT)
+BEGIN
+    SELECT COUNT(*) FROM BusinessPartnerMaster b
+    WHERE b.BusinessPartnerId <> BusinessPartnerId
+      AND (b.BusinessPartnerCode = Code OR (b.FirmName = BusinessName AND b.StateId = StateId AND b.CityId = CityId));
+END //
+
+-- BusinessPartnerId 0 adds a partner; another id changes it (an EmployeeId of 0 keeps the partner's employee). Returns its id.
+CREATE PROCEDURE BusinessPartnerMaster_Save(IN BusinessPartnerId BIGINT, IN Code VARCHAR(50), IN FirstName VARCHAR(100), IN MiddleName VARCHAR(100),
+    IN LastName VARCHAR(100), IN CustomerType INT, IN RegistrationDate DATETIME, IN SchemeOpted VARCHAR(10), IN BusinessName VARCHAR(200),
+    IN Phone1 VARCHAR(20), IN Phone2 VARCHAR(20), IN Address1 VARCHAR(500), IN Address2 VARCHAR(500), IN Landmark VARCHAR(200),
+    IN StateId BIGINT, IN CityId BIGINT, IN PinCode VARCHAR(20), IN AreaTerritoryId BIGINT, IN CityAreaId BIGINT, IN Latitude VARCHAR(30),
+    IN Longitude VARCHAR(30), IN PANCardNo VARCHAR(50), IN DLNo VARCHAR(50), IN Remark VARCHAR(500), IN EmployeeId BIGINT, IN EmailId VARCHAR(200),
+    IN BestDaytoVisit VARCHAR(20), IN BusinessCapacity VARCHAR(100), IN Clasification VARCHAR(100), IN CreditDays VARCHAR(20),
+    IN CreditLimit VARCHAR(20), IN SiteLocation VARCHAR(500), IN CaptureLocation VARCHAR(500), IN SchemeId BIGINT)
+BEGIN
+    IF IFNULL(BusinessPartnerId, 0) = 0 THEN
+        INSERT INTO BusinessPartnerMaster (BusinessPartnerCode, FirstName, MiddleName, LastName, CustomerTypeId, RegistrationDate, SchemeOpted, FirmName,
+            MobileNo, Phone2, Address, Address2, Landmark, StateId, CityId, PinCode, AreaTerritoryId, CityAreaId, Latitude, Longitude, PANCardNo, DLNo,
+            Remark, EmployeeId, EmailId, BestDaytoVisit, BusinessCapacity, Clasification, CreditDays, CreditLimit, SiteLocation, CaptureLocation, SchemeId)
+        VALUES (Code, FirstName, MiddleName, LastName, CustomerType, RegistrationDate, SchemeOpted IN ('1', 'true', 'True'), BusinessName,
+            Phone1, Phone2, Address1, Address2, Landmark, NULLIF(StateId, 0), NULLIF(CityId, 0), PinCode, NULLIF(AreaTerritoryId, 0), NULLIF(CityAreaId, 0),
+            CAST(NULLIF(Latitude, '') AS DECIMAL(12,8)), CAST(NULLIF(Longitude, '') AS DECIMAL(12,8)), PANCardNo, DLNo,
+            Remark, NULLIF(EmployeeId, 0), EmailId, BestDaytoVisit, BusinessCapacity, Clasification, CreditDays, CreditLimit, SiteLocation, CaptureLocation, NULLIF(SchemeId, 0));
+        SELECT LAST_INSERT_ID();
+    ELSE
+        UPDATE BusinessPartnerMaster b
+        SET b.BusinessPartnerCode = Code, b.FirstName = FirstName, b.MiddleName = MiddleName, b.LastName = LastName, b.CustomerTypeId = CustomerType,
+            b.RegistrationDate = RegistrationDate, b.SchemeOpted = SchemeOpted IN ('1', 'true', 'True'), b.FirmName = BusinessName, b.MobileNo = Phone1,
+            b.Phone2 = Phone2, b.Address = Address1, b.Address2 = Address2, b.Landmark = Landmark, b.StateId = NULLIF(StateId, 0), b.CityId = NULLIF(CityId, 0),
+            b.PinCode = PinCode, b.AreaTerritoryId = NULLIF(AreaTerritoryId, 0), b.CityAreaId = NULLIF(CityAreaId, 0),
+            b.Latitude = CAST(NULLIF(Latitude, '') AS DECIMAL(12,8)), b.Longitude = CAST(NULLIF(Longitude, '') AS DECIMAL(12,8)), b.PANCardNo = PANCardNo,
+            b.DLNo = DLNo, b.Remark = Remark, b.EmployeeId = IFNULL(NULLIF(EmployeeId, 0), b.EmployeeId), b.EmailId = EmailId, b.BestDaytoVisit = BestDaytoVisit,
+            b.BusinessCapacity = BusinessCapacity, b.Clasification = Clasification, b.CreditDays = CreditDays, b.CreditLimit = CreditLimit,
+            b.SiteLocation = SiteLocation, b.CaptureLocation = CaptureLocation, b.SchemeId = NULLIF(SchemeId, 0)
+        WHERE b.BusinessPartnerId = BusinessPartnerId;
+        SELECT BusinessPartnerId;
+    END IF;
+END //
+DELIMITER ;

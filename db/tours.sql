@@ -221,6 +221,7 @@ DELIMITER ;
 DROP PROCEDURE IF EXISTS TourPlan_Save_By_RM;
 DROP PROCEDURE IF EXISTS TourPlan_Detail_Save_4_RM;
 DROP PROCEDURE IF EXISTS TourPlan_Detail_Delete_By_TourPlanId_By_RM;
+DROP PROCEDURE IF EXISTS TourPlan_Detail_Delete_By_TourPlanId;
 DROP PROCEDURE IF EXISTS TourPlan_Delete_By_TourPlanId_By_RM;
 DROP PROCEDURE IF EXISTS TourPlan_Get_By_RM_From_RMID_TourMonthYear;
 DROP PROCEDURE IF EXISTS TourPlan_Get_By_RM_From_BMID_TourMonthYear;
@@ -242,6 +243,14 @@ END //
 
 CREATE PROCEDURE TourPlan_Detail_Delete_By_TourPlanId_By_RM(IN TourPlanId BIGINT)
 BEGIN
+    DELETE d FROM TourPlanDetail d WHERE d.TourPlanId = TourPlanId;
+    SELECT ROW_COUNT();
+END //
+
+-- A plan's details go, with each employee's share of them, before the plan is saved again.
+CREATE PROCEDURE TourPlan_Detail_Delete_By_TourPlanId(IN TourPlanId BIGINT)
+BEGIN
+    DELETE x FROM TourPlanDetailEmployee x WHERE x.TourPlanId = TourPlanId;
     DELETE d FROM TourPlanDetail d WHERE d.TourPlanId = TourPlanId;
     SELECT ROW_COUNT();
 END //

@@ -81,7 +81,7 @@ def test_bm_claims_an_invoice_with_its_image():
     image = b"invoice-7002"
     ok(call("Order_InvoiceNo_Save", signed_in(7005, 7005, OrderId="7002", InvoiceNo="INV-7002-B", InvoiceValue="99.50",
                                              NorlavelInvoiceValue="90", InvoiceImage=base64.b64encode(image).decode())))
-    assert sql("SELECT InvoiceValue, NorlavelInvoiceValue, InvoiceImage, InvoiceDate = CURDATE() FROM OrderInvoiceImage "
+    assert sql("SELECT InvoiceValue, NorlavelInvoiceValue, InvoiceImage, InvoiceDate = DATE(UTC_TIMESTAMP() + INTERVAL 330 MINUTE) FROM OrderInvoiceImage "
                "WHERE OrderId = 7002 AND InvoiceNo = 'INV-7002-B' ORDER BY OrderInvoiceImageId DESC LIMIT 1") == [
         ["99.50", "90.00", "7002_7005.jpg", "1"]]
     assert sql("SELECT InvoiceNo, InvoiceValue FROM OrderMaster WHERE OrderId = 7002") == [["INV-7002-B", "99.50"]]
