@@ -22,8 +22,6 @@ ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS GST DECIMAL(5,2) NULL;
 ALTER TABLE SchemeMaster ADD COLUMN IF NOT EXISTS SchemePhoto VARCHAR(200) NULL;
 ALTER TABLE SchemeMaster ADD COLUMN IF NOT EXISTS SchemeDescription VARCHAR(1000) NULL;
 ALTER TABLE SchemeMaster ADD COLUMN IF NOT EXISTS DivisionId BIGINT NULL;
-ALTER TABLE StockistMaster ADD COLUMN IF NOT EXISTS StockistCode VARCHAR(50) NULL;
-ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS BestDaytoVisit VARCHAR(20) NULL;
 -- A business partner of a tour plan counts as visited once its meeting is finished.
 ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS IsMeetingFinished BOOL NOT NULL DEFAULT 0;
 
@@ -363,8 +361,7 @@ END //
 
 CREATE PROCEDURE RM_Reports_Attendance_Statistics(IN iDay INT, IN iMonth INT, IN iYear INT, IN EmployeeId BIGINT)
 BEGIN
-    SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-    WHERE t.EmployeeId = EmployeeId AND d.IsMeetingFinished = 1 AND t.TourPlanDate = MAKEDATE(iYear, 1) + INTERVAL (iMonth - 1) MONTH + INTERVAL (iDay - 1) DAY;
+    CALL BM_Reports_Attendance_Statistics(iDay, iMonth, iYear, EmployeeId);
 END //
 DELIMITER ;
 

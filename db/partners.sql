@@ -2,14 +2,10 @@
 -- statistics of a Business Manager's partners, orders and calls.
 
 -- Columns of this part.
-ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS BestDaytoVisit VARCHAR(20) NULL;
 -- 1: the employee asked the admin to delete the partner.
 ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS IsDelete BOOL NOT NULL DEFAULT 0;
 ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS ApprovalRemark VARCHAR(500) NULL;
 ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS ApprovalDateTime DATETIME NULL;
-ALTER TABLE EmployeeMaster ADD COLUMN IF NOT EXISTS CityAreaId BIGINT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS TourPlanName VARCHAR(200) NULL;
-ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS IsMeetingFinished BOOL NOT NULL DEFAULT 0;
 
 -- Lists of an employee's business partners.
 DROP PROCEDURE IF EXISTS BusinessPartnerMaster_Get_List_4_App_By_EmployeeId;

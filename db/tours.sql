@@ -3,8 +3,6 @@
 -- (TourPlanDetail) is approved on its own. The app logs each step of a visit to a plan's business partner in
 -- VisitDetail (1 tour started, 2 reached, 3 meeting started, 4 and 5 ended). The older visit form records a
 -- Visit (travel mode, vehicle) with its meetings (VisitPartnerDetail) and their positions (VisitDetailLatLong).
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS TourPlanName VARCHAR(200) NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS PreferredDay VARCHAR(20) NULL;
 ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS StateId BIGINT NULL;
 ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS CityId BIGINT NULL;
 ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS CityAreaId BIGINT NULL;
@@ -17,8 +15,6 @@ ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS ApprovalDateTime DATETIME NULL;
 ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS IsApproved INT NOT NULL DEFAULT 0;
 ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS RMEmployeeId BIGINT NULL;
 ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS ZMEmployeeId BIGINT NULL;
-ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS IsMeetingFinished BOOL NOT NULL DEFAULT 0;
-ALTER TABLE BusinessPartnerMaster ADD COLUMN IF NOT EXISTS BestDaytoVisit VARCHAR(20) NULL;
 
 CREATE TABLE IF NOT EXISTS Visit (
     VisitId BIGINT AUTO_INCREMENT PRIMARY KEY,

@@ -3,13 +3,6 @@
 -- approval.sql. Here: the columns the first version's TourPlan_Save names, the visits of a plan's details
 -- (VisitDetail, one row per status the app reports), the employees who join a visit (VisitEmployeeDetail) and the
 -- QR codes they show for it.
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS StateId BIGINT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS CityId BIGINT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS CityAreaId BIGINT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS CustomerTypeId INT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS RMEmployeeId BIGINT NULL;
-ALTER TABLE TourPlan ADD COLUMN IF NOT EXISTS ZMEmployeeId BIGINT NULL;
-ALTER TABLE TourPlanDetail ADD COLUMN IF NOT EXISTS IsMeetingFinished BOOL NOT NULL DEFAULT 0;
 
 CREATE TABLE IF NOT EXISTS VisitDetail (
     VisitDetailId BIGINT AUTO_INCREMENT PRIMARY KEY,
@@ -231,13 +224,7 @@ END //
 -- The BM's details of the plan that the RM (EmployeeId) does not visit.
 CREATE PROCEDURE TourPlan_Detail_Get_By_TourPlanId_v2_RM_1_N(IN TourPlanId BIGINT, IN EmployeeId BIGINT, IN BMEmployeeId BIGINT)
 BEGIN
-    SELECT v.TourPlanDetailId, v.BusinessPartnerId, v.Code, v.FirstName, v.LastName, v.BusinessName, v.PreferredDay,
-           v.CustomerTypeName, v.CustomerTypeId AS CustomerType
-    FROM TourPlanDetailPartnerView v
-    WHERE v.TourPlanId = TourPlanId
-      AND EXISTS (SELECT 1 FROM TourPlanDetailEmployee x WHERE x.TourPlanDetailId = v.TourPlanDetailId AND x.EmployeeId = BMEmployeeId)
-      AND NOT EXISTS (SELECT 1 FROM TourPlanDetailEmployee x WHERE x.TourPlanDetailId = v.TourPlanDetailId AND x.EmployeeId = EmployeeId)
-    ORDER BY v.TourPlanDetailId;
+    CALL TourPlan_Detail_Get_By_TourPlanId_v2_RM_2(TourPlanId, EmployeeId, BMEmployeeId);
 END //
 
 -- The RM leaves the plan: his share of it goes; a plan nobody is left in goes with its details.
