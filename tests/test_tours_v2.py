@@ -173,7 +173,7 @@ def test_rm_joins_a_visit_by_scanning_a_qr_code():
     sql("UPDATE EmployeeQRCode SET IsScanned = 0 WHERE QRCodeId = '9003-qr-open'")
     sql("DELETE FROM VisitEmployeeDetail WHERE TourPlanDetailId = 9002 AND EmployeeId = 9003")
     answer = call("Visit_Tour_Save_Join_FieldWork", signed_in(RM, RM, TourPlanDetailId="9002", PEmployeeId="9003-qr-open"))
-    assert answer == [{"Status": "success", "BusinessPartnerName": "Bharat Shah", "StatusMsg": "success"}]
+    assert answer == [{"Status": "success", "BusinessPartnerName": "Bharat Shah", "RegionManagerName": "Rita Rao", "StatusMsg": "success"}]
     assert sql("SELECT IsScanned FROM EmployeeQRCode WHERE QRCodeId = '9003-qr-open'") == [["1"]]
     assert sql("SELECT COUNT(*) FROM VisitEmployeeDetail WHERE TourPlanDetailId = 9002 AND EmployeeId = 9003") == [["1"]]
 

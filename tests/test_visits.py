@@ -231,7 +231,7 @@ def test_popup_message_seen_once():
 
 def test_parent_sees_the_unfinished_visits_of_the_day():
     rows = ok(call("Get_Visit_Information_By_Parent", me(RM, TourPlanDate="2031-01-10")))["responseData"]
-    assert rows == [{"BusinessPartnerName": "Asha Vakil", "BusinessManagerName": "Bhavin Vasa"}]
+    assert rows == [{"BusinessPartnerName": "Asha Vakil", "RegionManagerName": "Rina Vaid", "BusinessManagerName": "Bhavin Vasa"}]
 
 
 # ---------- rules and error paths ----------

@@ -1,6 +1,6 @@
 -- Data every test may use: designations, customer types (a stockist is 2, as PartyType.Stockist), one sales hierarchy (NSM 1 > ZM 2 > RM 3 > BM 4), their logins, a place.
 INSERT INTO Designation (DesignationId, DesignationName, ShortName) VALUES
-    (1, 'National Sales Manager', 'NSM'), (2, 'Zonal Manager', 'ZM'), (3, 'Regional Manager', 'RM'), (4, 'Business Manager', 'BM');
+    (1, 'National Sales Manager', 'NSM'), (2, 'Zone Manager', 'ZM'), (3, 'Region Manager', 'RM'), (4, 'Business Manager', 'BM');
 INSERT INTO CustomerType (CustomerTypeId, CustomerTypeName) VALUES (1, 'Retailer'), (2, 'Stockist');
 INSERT INTO StateMaster (StateId, StateName) VALUES (1, 'Gujarat');
 INSERT INTO CityMaster (CityId, StateId, CityName) VALUES (1, 1, 'Ahmedabad');
