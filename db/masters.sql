@@ -35,16 +35,6 @@ ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS VideoLink VARCHAR(500) NULL;
 ALTER TABLE ProductMaster ADD COLUMN IF NOT EXISTS SpecialSchemeApplicable VARCHAR(200) NULL;
 ALTER TABLE SchemeProduct ADD COLUMN IF NOT EXISTS FreeQuantity INT NOT NULL DEFAULT 0;
 
--- A business partner's login row (its password), written by BusinessPartner_Login_Save.
-CREATE TABLE IF NOT EXISTS BusinessPartnerLogin (
-    BusinessPartnerLoginId BIGINT AUTO_INCREMENT PRIMARY KEY,
-    BusinessPartnerId BIGINT NOT NULL UNIQUE,
-    Password VARCHAR(200) NULL,
-    Remark VARCHAR(500) NULL,
-    IsActive BOOL NOT NULL DEFAULT 1,
-    CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
-
 CREATE TABLE IF NOT EXISTS ProductWishlist (
     ProductWishlistId BIGINT AUTO_INCREMENT PRIMARY KEY,
     BusinessPartnerId BIGINT NOT NULL,

@@ -260,8 +260,6 @@ END //
 CREATE PROCEDURE BusinessPartner_Login_Save(IN BusinessPartnerId BIGINT, IN Password VARCHAR(200), IN Remark VARCHAR(500))
 BEGIN
     UPDATE BusinessPartnerMaster b SET b.Password = Password, b.IsFirstTimeLogin = 1 WHERE b.BusinessPartnerId = BusinessPartnerId;
-    INSERT INTO BusinessPartnerLogin (BusinessPartnerId, Password, Remark) VALUES (BusinessPartnerId, Password, Remark)
-    ON DUPLICATE KEY UPDATE Password = VALUES(Password), Remark = VALUES(Remark);
 END //
 
 DELIMITER ;

@@ -9,7 +9,6 @@ REPLACE INTO BusinessPartnerMaster (BusinessPartnerId, BusinessPartnerCode, Firs
     (6001, 'ORD-BP1', 'Om', 'Shah', 'Om Medicals', 6001, 6002, 1, 1, 1, '9600060001', 1),
     (6002, 'ORD-BP2', 'Ojal', 'Shah', 'Ojal Stores', NULL, 6002, 1, 1, 1, '9600060002', 1),
     (6003, 'ORD-BP3', 'Oshin', 'Shah', 'Oshin Pharma', 6001, 6002, 1, 1, 1, '9600060003', 1);
-REPLACE INTO BusinessPartnerLogin (BusinessPartnerLoginId, BusinessPartnerId) VALUES (6001, 6001), (6002, 6002), (6003, 6003);
 REPLACE INTO StockistMaster (StockistId, StockistName, EmployeeId, CityId, EmailId, MobileNo) VALUES
     (6001, 'Orders Stockist', 6002, 1, 'ord-stockist@example.com', '9600069001'), (6002, 'Orders Depot', 6002, 1, NULL, NULL);
 REPLACE INTO ProductMaster (ProductId, ProductName, MRP, PTR, PTS, NetPTS, GST, ProductImageName) VALUES
