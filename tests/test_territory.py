@@ -68,7 +68,7 @@ def test_rm_reviews_a_bms_breakups_pending_first_newest_first():
 
 def test_bm_lists_the_areas_of_his_partners():
     answer = rows(call("offline_BusinessPartnerAreaName_Get", as_(BM)))
-    assert [(a["AreaName"], a["AreaId"], a["IsApproved"]) for a in answer] == [("Gota", "13001", "True"), ("Sola", "13002", "False")]
+    assert [(a["AreaName"], a["AreaId"], a["IsApproved"]) for a in answer] == [("Gota", "13001", "1"), ("Sola", "13002", "0")]
 
 
 def test_rm_lists_the_areas_of_a_bms_partners():
@@ -97,7 +97,7 @@ def test_parent_reads_a_bms_routes_left_out_by_his_own_charts():
 def test_beat_lists_its_partners():
     answer = rows(call("Offline_TerritoryMarketDetailGet_AllBusinessPartner_Detail", as_(BM, TerritoryMarketDetailId="13001")))
     assert answer == [{"BusinessPartnerId": "13001", "Code": "TBP13001", "FirstName": "Uma", "LastName": "Desai", "BusinessName": "Desai Medical",
-                       "CustomerTypeId": "1", "CustomerTypeName": "Retailer", "IsApproved": "True", "AreaName": "Gota"}]
+                       "CustomerTypeId": "1", "CustomerTypeName": "Retailer", "IsApproved": "1", "AreaName": "Gota"}]
     assert error(call("Offline_TerritoryMarketDetailGet_AllBusinessPartner_Detail", as_(BM, TerritoryMarketDetailId="13002"))) == "No Records Found."
 
 
