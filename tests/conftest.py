@@ -25,9 +25,26 @@ def session(employee_id, login_id):
     return hashlib.sha512(text.encode()).hexdigest()
 
 
-def signed_in(employee_id, login_id, **fields):
-    """The fields of a signed-in call."""
+def signed_in(employee_id, login_id=None, **fields):
+    """The fields of an employee's signed-in call (the test logins' LoginId is the EmployeeId unless given)."""
+    login_id = employee_id if login_id is None else login_id
     return dict(EmployeeId=str(employee_id), SessionID=session(employee_id, login_id), DeviceID="device-1", **fields)
+
+
+def partner_signed_in(partner_id, **fields):
+    """The fields of a business partner's signed-in call: a partner's LoginId is its own id."""
+    return dict(BusinessPartnerId=str(partner_id), SessionID=session(partner_id, partner_id), DeviceID="device-1", **fields)
+
+
+def ok(answer):
+    """The first row of an answer that must be a success."""
+    assert answer[0]["Status"] == "success", answer
+    return answer[0]
+
+
+def rows(answer):
+    """The responseData of an answer that must be a success."""
+    return ok(answer)["responseData"]
 
 
 def sql(query):

@@ -1,12 +1,7 @@
 # Tour plan approval by RM, ZM and NSM (data: tests/data/approval.sql): NSM 10001 > ZM 10002 > RM 10003 > BMs 10004, 10005.
-from conftest import call, signed_in, sql
+from conftest import call, rows, signed_in, sql
 
 NSM, ZM, RM = (10001, 10001), (10002, 10002), (10003, 10003)
-
-
-def rows(answer):
-    assert answer[0]["Status"] == "success", answer
-    return answer[0]["responseData"]
 
 
 def column(answer, name):

@@ -4,18 +4,9 @@ import base64
 import datetime
 import os
 
-from conftest import call, session, signed_in, sql
+from conftest import call, ok, partner_signed_in, signed_in, sql
 
 TODAY = datetime.date.today()
-
-
-def bp_signed_in(bp_id, **fields):
-    return dict(BusinessPartnerId=str(bp_id), SessionID=session(bp_id, bp_id), DeviceID="device-1", **fields)
-
-
-def ok(answer):
-    assert answer[0]["Status"] == "success", answer
-    return answer[0]
 
 
 def test_bm_places_a_direct_order_for_a_partner():
@@ -144,13 +135,13 @@ def test_order_without_products_reports_none():
 
 
 def test_partner_reads_the_running_schemes():
-    rows = ok(call("BM_Scheme_Type_GetList_4_Retailer_App", bp_signed_in(7001)))["responseData"]
+    rows = ok(call("BM_Scheme_Type_GetList_4_Retailer_App", partner_signed_in(7001)))["responseData"]
     scheme = [r for r in rows if r["SchemeId"] == 7001][0]
     assert (scheme["EligibilityCriteriaPrice"], scheme["DivisionName"]) == (5000.0, "Invoice Division")
 
 
 def test_partner_with_a_wrong_session_is_refused():
-    request = bp_signed_in(7001)
+    request = partner_signed_in(7001)
     request["SessionID"] = "wrong"
     assert call("BM_Scheme_Type_GetList_4_Retailer_App", request) == [
         {"Status": "error", "StatusMsg": "Invalid SessionId or SessionId is not valid."}]

@@ -1,14 +1,9 @@
 # Sign-in, passwords, employee profiles and the master lists of the sign-in screens (data: tests/data/login.sql).
 import os
 
-from conftest import call, session, signed_in, sql
+from conftest import call, partner_signed_in, session, signed_in, sql
 
 MAIL_LOG = "/tmp/synolia-smtp.log"
-
-
-def partner(bp_id, **fields):
-    """The fields of a business partner's signed-in call."""
-    return dict(BusinessPartnerId=str(bp_id), SessionID=session(bp_id, bp_id), DeviceID="device-1", **fields)
 
 
 def employee_login(code, password):
@@ -91,11 +86,11 @@ def test_partner_first_time_check_and_password_creation():
 
 
 def test_partner_masters_state_city_and_customer_type():
-    states = {r["StateId"]: r["StateName"] for r in responses(call("BP_Master_State", partner(3001)))}
+    states = {r["StateId"]: r["StateName"] for r in responses(call("BP_Master_State", partner_signed_in(3001)))}
     assert states[3001] == "Rajasthan"
-    assert responses(call("BP_Master_City_By_StateId", partner(3001, StateId="3001"))) == [
+    assert responses(call("BP_Master_City_By_StateId", partner_signed_in(3001, StateId="3001"))) == [
         {"CityId": 3001, "CityName": "Jaipur", "Status": True}]
-    assert 3001 in {r["CustomerTypeId"] for r in responses(call("BP_Master_CustomerType", partner(3001)))}
+    assert 3001 in {r["CustomerTypeId"] for r in responses(call("BP_Master_CustomerType", partner_signed_in(3001)))}
 
 
 def test_profile_and_team_of_an_employee():
@@ -148,8 +143,8 @@ def test_sessions_are_checked_for_employees_and_partners():
     bad["SessionID"] = session(3003, 3004)
     assert call("Employee_Profile_Get_By_Id", bad)[0]["StatusMsg"] == "Invalid SessionId or SessionId is not valid."
     assert call("Master_Category", signed_in(3999, 3999))[0]["StatusMsg"] == "Invalid SessionId or EmployeeId."
-    assert call("BP_Master_State", partner(3999))[0]["StatusMsg"] == "Invalid SessionId or BusinessPartnerId."
-    other = partner(3001)
+    assert call("BP_Master_State", partner_signed_in(3999))[0]["StatusMsg"] == "Invalid SessionId or BusinessPartnerId."
+    other = partner_signed_in(3001)
     other["SessionID"] = session(3002, 3002)
     assert call("BP_Master_CustomerType", other)[0]["StatusMsg"] == "Invalid SessionId or SessionId is not valid."
 

@@ -4,16 +4,15 @@ import os
 
 import pytest
 
-from conftest import call, session, signed_in, sql
+from conftest import call, partner_signed_in, signed_in, sql
 
 
 def emp(employee_id=4001, **fields):
-    return signed_in(employee_id, employee_id, **fields)
+    return signed_in(employee_id, **fields)
 
 
 def bp(partner_id=4001, **fields):
-    """A business partner's signed-in call: its login is its own row, so its LoginId is its id."""
-    return dict(BusinessPartnerId=str(partner_id), SessionID=session(partner_id, partner_id), DeviceID="device-1", **fields)
+    return partner_signed_in(partner_id, **fields)
 
 
 def ok(operation, payload):

@@ -5,15 +5,9 @@ import time
 
 import pytest
 
-from conftest import call, session, signed_in, sql
+from conftest import call, partner_signed_in, signed_in, sql
 
 TODAY = datetime.date.today()
-
-
-def partner(business_partner_id, **fields):
-    """The fields of a call signed in as a business partner (its LoginId is its login row, 6001-6003 here)."""
-    return dict(BusinessPartnerId=str(business_partner_id), SessionID=session(business_partner_id, business_partner_id),
-                DeviceID="device-1", **fields)
 
 
 def only(answer):
@@ -60,25 +54,25 @@ def test_special_products_are_counted_before_the_value_schemes():
 
 
 def test_partner_value_gets_the_cards_of_the_highest_price_reached_with_vouchers():
-    answer = only(call("BP_Scheme_Get_Details_By_Value", partner(6001, Amount="6100")))
+    answer = only(call("BP_Scheme_Get_Details_By_Value", partner_signed_in(6001, Amount="6100")))
     assert [s["SchemeId"] for s in answer["Schemes"]] == [6001]
     assert answer["Schemes"][0]["Voucher"][0]["VoucherCode"] == "ORDV6001"
 
 
 def test_partner_is_told_how_much_more_reaches_a_scheme():
-    assert only(call("BP_Scheme_Get_Details_By_Value_Probability", partner(6001, Amount="5000")))["StatusMsg"] == \
+    assert only(call("BP_Scheme_Get_Details_By_Value_Probability", partner_signed_in(6001, Amount="5000")))["StatusMsg"] == \
         "Add more ₹1500 valued Product and you will get scratch card free."
 
 
 def test_partner_lists_the_schemes_of_its_customer_type():
-    schemes = {s["SchemeId"]: s for s in only(call("BP_Scheme_List", partner(6001)))["responseData"]}
+    schemes = {s["SchemeId"]: s for s in only(call("BP_Scheme_List", partner_signed_in(6001)))["responseData"]}
     assert schemes[6001]["SchemePrice"] == 6100.0
     assert schemes[6001]["ValidTo"] == "31/12/2099"
     assert schemes[6001]["SchemeTypeName"] == "Scratch Card"
 
 
 def test_partner_sees_the_prize_products_of_the_schemes():
-    products = only(call("BP_Scheme_Product_Details_Via_App", partner(6001)))["ProductDetails"]
+    products = only(call("BP_Scheme_Product_Details_Via_App", partner_signed_in(6001)))["ProductDetails"]
     assert {"SchemeId": 6001, "ProductId": 6002} in [{"SchemeId": p["SchemeId"], "ProductId": p["ProductId"]} for p in products]
 
 
@@ -104,13 +98,13 @@ def test_order_products_show_net_pts_when_placed_by_net_price_and_prizes_as_free
 
 
 def test_partner_reads_its_orders_of_a_month():
-    answer = only(call("BP_Order_Get_Via_APP", partner(6001, Month=str(TODAY.month), Year=str(TODAY.year))))
+    answer = only(call("BP_Order_Get_Via_APP", partner_signed_in(6001, Month=str(TODAY.month), Year=str(TODAY.year))))
     order = next(o for o in answer["Order"] if o["OrderId"] == 6001)
     assert order["TotalAmount"] == 370.0 and order["CreatedDateTime"] == TODAY.strftime("%d/%m/%Y")
 
 
 def test_partner_reads_the_products_of_an_order():
-    products = only(call("BP_Order_Product_Get_Via_APP", partner(6001, OrderId="6001")))["OrderProduct"]
+    products = only(call("BP_Order_Product_Get_Via_APP", partner_signed_in(6001, OrderId="6001")))["OrderProduct"]
     assert [(p["ProductName"], p["Qty"], p["Amount"]) for p in products] == [("Orders Syrup", 2, 170.0)]
 
 
@@ -130,7 +124,7 @@ def test_employee_places_an_order_on_a_visit_with_a_scheme_card_and_two_stockist
 
 
 def test_partner_places_an_order_priced_at_ptr_for_its_employee():
-    request = partner(6001, StockistId="6001", TotalAmount="200", Remark="From the shop", ProductDetails=[{"ProductId": "6001", "Qty": "2"}])
+    request = partner_signed_in(6001, StockistId="6001", TotalAmount="200", Remark="From the shop", ProductDetails=[{"ProductId": "6001", "Qty": "2"}])
     answer = only(call("BP_Order_Placed_Via_APP", request))
     assert answer["Status"] == "success", answer
     order_no = answer["StatusMsg"].split("Order No:")[1]
@@ -140,9 +134,9 @@ def test_partner_places_an_order_priced_at_ptr_for_its_employee():
 
 
 def test_order_numbers_count_on_from_the_latest():
-    first = only(call("BP_Order_Placed_Via_APP", partner(6001, StockistId="6001", TotalAmount="1", Remark="a",
+    first = only(call("BP_Order_Placed_Via_APP", partner_signed_in(6001, StockistId="6001", TotalAmount="1", Remark="a",
                                                           ProductDetails=[{"ProductId": "6001", "Qty": "1"}])))["StatusMsg"]
-    second = only(call("BP_Order_Placed_Via_APP", partner(6001, StockistId="6001", TotalAmount="1", Remark="b",
+    second = only(call("BP_Order_Placed_Via_APP", partner_signed_in(6001, StockistId="6001", TotalAmount="1", Remark="b",
                                                            ProductDetails=[{"ProductId": "6001", "Qty": "1"}])))["StatusMsg"]
     year, number = first.split("Order No:")[1].split("/")
     assert second.endswith("Order No:%s/%04d" % (year, int(number) + 1))
@@ -175,19 +169,19 @@ def test_rm_registers_a_retailer_for_a_bm_once():
     ("Scheme_Get_Details_By_Value", signed_in(6002, 6002, Amount="1"), "No Records Found."),
     ("Scheme_Get_Details_By_Value_Probability", signed_in(6002, 6002, Amount="1"), "No Records Found."),
     ("Scheme_Get_Details_By_Amount_N_SpecialProduct", signed_in(6002, 6002, Amount="1"), "No Record Found"),
-    ("BP_Scheme_Get_Details_By_Value", partner(6001, Amount="1"), "No Records Found."),
-    ("BP_Scheme_Get_Details_By_Value_Probability", partner(6001), "Amount Missing"),
-    ("BP_Scheme_List", partner(6002), "Invalid Customer Type or Customer Type not define"),
-    ("BP_Scheme_Product_Details_Via_App", dict(partner(6001), SessionID="x"), "Invalid SessionId or SessionId is not valid."),
+    ("BP_Scheme_Get_Details_By_Value", partner_signed_in(6001, Amount="1"), "No Records Found."),
+    ("BP_Scheme_Get_Details_By_Value_Probability", partner_signed_in(6001), "Amount Missing"),
+    ("BP_Scheme_List", partner_signed_in(6002), "Invalid Customer Type or Customer Type not define"),
+    ("BP_Scheme_Product_Details_Via_App", dict(partner_signed_in(6001), SessionID="x"), "Invalid SessionId or SessionId is not valid."),
     ("Get_BusinessPartner_Slab_Status", signed_in(6002, 6002, BusinessPartnerId="6001"), "No Records Found."),
     ("Order_History_By_BusinessPartnerId", signed_in(6002, 6002, BusinessPartnerId="6001", ByMonth="1", ByYear="2001"), "No Records Found."),
     ("Order_History_Product_By_OrderId", signed_in(6002, 6002, OrderId="6003"), "No Records Found."),
-    ("BP_Order_Get_Via_APP", partner(6001, Month="1", Year="2001"), "No Records Found."),
-    ("BP_Order_Product_Get_Via_APP", partner(6001), "OrderId Missing"),
+    ("BP_Order_Get_Via_APP", partner_signed_in(6001, Month="1", Year="2001"), "No Records Found."),
+    ("BP_Order_Product_Get_Via_APP", partner_signed_in(6001), "OrderId Missing"),
     ("Order_Placed_Via_APP", signed_in(6002, 6002, StockistId="6001", TourPlanDetailId="0", TotalAmount="5", Remark="r",
                                       ProductDetails=[{"ProductId": "6001", "Qty": "1", "SchemeFlag": "0"}]),
      "Something went wrong. We cannot find Tour Plan Detail Info."),
-    ("BP_Order_Placed_Via_APP", partner(6001, StockistId="6001", TotalAmount="5", Remark="r", ProductDetails=[{"Qty": "2"}]),
+    ("BP_Order_Placed_Via_APP", partner_signed_in(6001, StockistId="6001", TotalAmount="5", Remark="r", ProductDetails=[{"Qty": "2"}]),
      "ProductId Missing in Product Details"),
     ("RM_BusinessPartner_Save_Via_App", signed_in(6001, 6001, BMEmployeeId="6002"), "BusinessPartnerId Missing"),
 ])

@@ -3,14 +3,9 @@
 import re
 import time
 
-from conftest import call, signed_in, sql
+from conftest import call, ok, signed_in, sql
 
 RM, BM, BM2 = 5001, 5002, 5003
-
-
-def ok(answer):
-    assert answer[0]["Status"] == "success", answer
-    return answer[0]
 
 
 def ids(answer):

@@ -1,5 +1,5 @@
 # Tour plans (first version) and field visits, over HTTP; data in tests/data/tours.sql (RM 8003 over BMs 8004, 8005).
-from conftest import call, signed_in, sql
+from conftest import call, ok, signed_in, sql
 
 BM, BM2, RM = (8004, 8004), (8005, 8005), (8003, 8003)
 
@@ -30,11 +30,6 @@ def drop_plans(employee_id, date):
 def details(employee_id, date):
     return sql("SELECT d.BusinessPartnerId, d.IsApproved FROM TourPlanDetail d JOIN TourPlan t ON t.TourPlanId = d.TourPlanId "
                "WHERE t.EmployeeId = %d AND t.TourPlanDate = '%s' ORDER BY d.BusinessPartnerId" % (employee_id, date))
-
-
-def ok(answer):
-    assert answer[0]["Status"] == "success", answer
-    return answer[0]
 
 
 # ---------- one test a job ----------

@@ -6,24 +6,15 @@ import os
 
 import pytest
 
-from conftest import call, signed_in, sql
+from conftest import call, ok, signed_in, sql
 
 NSM, ZM, RM, BM, BM2 = 11001, 11002, 11003, 11004, 11005
 TODAY = datetime.date.today()
 WEB = os.path.join(os.path.dirname(__file__), "..", "web")
 
 
-def me(employee_id, **fields):
-    return signed_in(employee_id, employee_id, **fields)
-
-
 def visit(operation, employee_id, **fields):
-    return call(operation, me(employee_id, **fields), service="visit")
-
-
-def ok(answer):
-    assert answer[0]["Status"] == "success", answer
-    return answer[0]
+    return call(operation, signed_in(employee_id, **fields), service="visit")
 
 
 def workday(day):
@@ -35,12 +26,12 @@ def todays_plan():
     """BM 11004 plans partners 11001 and 11003 for today and finishes the meeting with 11003, by the app's operations."""
     sql("DELETE d FROM TourPlanDetail d JOIN TourPlan t ON t.TourPlanId = d.TourPlanId WHERE t.EmployeeId = %d AND t.TourPlanDate = CURDATE();"
         "DELETE FROM TourPlan WHERE EmployeeId = %d AND TourPlanDate = CURDATE()" % (BM, BM))
-    ok(call("TourPlan_Save", me(BM, TourPlanId="0", TourPlanName="Visits today", TourPlanDate=TODAY.strftime("%d/%m/%Y"), Remark="",
+    ok(call("TourPlan_Save", signed_in(BM, TourPlanId="0", TourPlanName="Visits today", TourPlanDate=TODAY.strftime("%d/%m/%Y"), Remark="",
                                 CustomerTypeId="11001", StateId="11001", CityId="1", CityAreaId="1",
                                 PlanDetails=[{"BusinessPartnerId": "11001"}, {"BusinessPartnerId": "11003"}])))
     detail = sql("SELECT d.TourPlanDetailId FROM TourPlanDetail d JOIN TourPlan t ON t.TourPlanId = d.TourPlanId "
                  "WHERE t.EmployeeId = %d AND t.TourPlanDate = CURDATE() AND d.BusinessPartnerId = 11003" % BM)[0][0]
-    ok(call("VisitDetail_Save_4_APP", me(BM, TourPlanDetailId=detail, TourStatus="4", BMMeetingOptionId="", OtherRemark="", ParentEmployeeId="")))
+    ok(call("VisitDetail_Save_4_APP", signed_in(BM, TourPlanDetailId=detail, TourStatus="4", BMMeetingOptionId="", OtherRemark="", ParentEmployeeId="")))
     return detail
 
 
@@ -110,7 +101,7 @@ def test_bm_statistics_of_ten_days(todays_plan):
 # ---------- one test a job: statistics of a team ----------
 
 def test_rm_sees_ten_days_of_each_bm(todays_plan):
-    answer = ok(call("Get_10_Days_TourVisit_Statistics_4_RM", me(RM)))["responseData"]
+    answer = ok(call("Get_10_Days_TourVisit_Statistics_4_RM", signed_in(RM)))["responseData"]
     assert [e["EmployeeId"] for e in answer] == ["11004", "11005"]
     last = answer[0]["TourStatistics"][-1]
     # the code takes the attendance of the RM himself (who made no visit) for each BM's day
@@ -118,26 +109,26 @@ def test_rm_sees_ten_days_of_each_bm(todays_plan):
 
 
 def test_rm_sees_today_of_each_bm(todays_plan):
-    rows = ok(call("Get_1_Days_TourVisit_Statistics_4_RM", me(RM)))["responseData"]
+    rows = ok(call("Get_1_Days_TourVisit_Statistics_4_RM", signed_in(RM)))["responseData"]
     assert [(r["EmployeeId"], r["EmployeeCode"], r["TotalBP"], r["VisitBP"], r["Attendance"]) for r in rows] == [
         ("11004", "VBM11004", "2", "1", "P"), ("11005", "VBM11005", "0", "0", "A")]
 
 
 def test_rm_sees_own_five_days_around_today():
-    rows = ok(call("Get_5_Days_TourVisit_Statistics_4_RM", me(RM)))["responseData"]
+    rows = ok(call("Get_5_Days_TourVisit_Statistics_4_RM", signed_in(RM)))["responseData"]
     days = [TODAY + datetime.timedelta(days=n) for n in range(-2, 3)]
     assert [(r["RowNumber"], r["sDay"]) for r in rows] == [(str(n + 1), str(d.day)) for n, d in enumerate(days)]
     assert [r["Attendance"] for r in rows] == [workday(d) or "A" for d in days]
 
 
 def test_nsm_sees_today_of_every_bm(todays_plan):
-    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_NSM_4_BM", me(NSM)))["responseData"]
+    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_NSM_4_BM", signed_in(NSM)))["responseData"]
     assert [(r["EmployeeId"], r["TotalBP"], r["VisitBP"]) for r in rows] == [("11004", "2", "1"), ("11005", "0", "0")]
 
 
 def test_nsm_sees_five_days_of_a_zm_with_a_holiday_today():
     sql("REPLACE INTO HolidayMaster (HolidayId, HolidayName, HolidayDate, StateId) VALUES (11002, 'Visit Today', CURDATE(), 11001)")
-    rows = ok(call("Get_5_Days_TourVisit_Statistics_By_NSM_4_ZM", me(NSM, ZMEmployeeId="11002")))["responseData"]
+    rows = ok(call("Get_5_Days_TourVisit_Statistics_By_NSM_4_ZM", signed_in(NSM, ZMEmployeeId="11002")))["responseData"]
     sql("DELETE FROM HolidayMaster WHERE HolidayId = 11002")
     assert [(r["EmployeeId"], r["EmployeeName"], r["sDay"]) for r in rows] == [
         ("11002", "Zubin Vora", str((TODAY + datetime.timedelta(days=n)).day)) for n in range(-2, 3)]
@@ -145,7 +136,7 @@ def test_nsm_sees_five_days_of_a_zm_with_a_holiday_today():
 
 
 def test_nsm_sees_the_month_of_a_bm_with_holiday_and_leave():
-    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_NSM_4_RMBM", me(NSM, Month="1", Year="2031", EntityType="BM",
+    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_NSM_4_RMBM", signed_in(NSM, Month="1", Year="2031", EntityType="BM",
                                                                               EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
     assert [(e["EmployeeId"], e["EmployeeDetail"]) for e in answer] == [("11005", "Bela Virani (BM - Visitpur)")]
     month = answer[0]["MonthWise"]
@@ -154,18 +145,18 @@ def test_nsm_sees_the_month_of_a_bm_with_holiday_and_leave():
 
 
 def test_zm_sees_today_of_every_bm(todays_plan):
-    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_ZM_4_BM", me(ZM)))["responseData"]
+    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_ZM_4_BM", signed_in(ZM)))["responseData"]
     assert [(r["EmployeeId"], r["EmployeeName"], r["TotalBP"], r["VisitBP"]) for r in rows] == [
         ("11004", "Bhavin Vasa", "2", "1"), ("11005", "Bela Virani", "0", "0")]
 
 
 def test_zm_sees_today_of_each_rm():
-    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_ZM_4_RM", me(ZM)))["responseData"]
+    rows = ok(call("Get_1_Days_TourVisit_Statistics_By_ZM_4_RM", signed_in(ZM)))["responseData"]
     assert [(r["EmployeeId"], r["EmployeeCode"], r["Attendance"]) for r in rows] == [("11003", "VRM11003", "A")]
 
 
 def test_zm_sees_the_month_of_a_bm_with_sundays_off():
-    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZM", me(ZM, Month="1", Year="2031",
+    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZM", signed_in(ZM, Month="1", Year="2031",
                                                                      EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
     totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
     assert totals == ["4", "1", "1", "25", "0"]  # Sundays 5, 12, 19, 26
@@ -173,7 +164,7 @@ def test_zm_sees_the_month_of_a_bm_with_sundays_off():
 
 
 def test_rm_sees_the_month_of_a_bm():
-    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZMRM", me(RM, Month="1", Year="2031",
+    answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZMRM", signed_in(RM, Month="1", Year="2031",
                                                                        EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
     assert answer[0]["EmployeeDetail"] == "Bela Virani (VBM11005)"
     assert [answer[0]["MonthWise"][d]["Attendance"] for d in (9, 14, 15)] == ["A", "H", "L"]
@@ -182,55 +173,55 @@ def test_rm_sees_the_month_of_a_bm():
 # ---------- one test a job: lists and notifications ----------
 
 def test_running_schemes_for_the_field():
-    rows = ok(call("BP_Scheme_List_4_BMRMZM", me(BM)))["responseData"]
+    rows = ok(call("BP_Scheme_List_4_BMRMZM", signed_in(BM)))["responseData"]
     mine = [r for r in rows if r["SchemeId"] in (11001, 11002)]
     assert [(r["SchemeId"], r["SchemePrice"], r["ValidFrom"], r["ValidTo"], r["SchemeTypeName"]) for r in mine] == [
         (11001, 1000.0, "01/01/2020", "31/12/2099", "Visit Free Goods")]
 
 
 def test_rm_searches_the_teams_partners_leaving_out_those_chosen():
-    answer = ok(call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", me(RM, SearchText="V", BusinessPartnerList=[{"BusinessPartnerId": "11003"}])))
+    answer = ok(call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", signed_in(RM, SearchText="V", BusinessPartnerList=[{"BusinessPartnerId": "11003"}])))
     assert [(r["BusinessPartnerId"], r["Code"], r["Phone1"]) for r in answer["responseData"]] == [
         ("11001", "VBP11001", "9000011001"), ("11002", "VBP11002", "9000011002")]
-    rows = ok(call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", me(RM, SearchText="Vyas Med", BusinessPartnerList=[{"BusinessPartnerId": "0"}])))
+    rows = ok(call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", signed_in(RM, SearchText="Vyas Med", BusinessPartnerList=[{"BusinessPartnerId": "0"}])))
     assert [r["BusinessPartnerId"] for r in rows["responseData"]] == ["11002"]
 
 
 def test_patches_of_a_bm():
-    rows = ok(call("Get_Patch_By_EmployeeId", me(RM, BMEmployeeId="11004")))["responseData"]
+    rows = ok(call("Get_Patch_By_EmployeeId", signed_in(RM, BMEmployeeId="11004")))["responseData"]
     assert rows == [{"TerritoryMarketDetailId": "11001", "TerritoryMarketName": "Visit Market East"},
                     {"TerritoryMarketDetailId": "11002", "TerritoryMarketName": "Visit Market West"}]
 
 
 def test_routes_from_a_breakup_leave_out_those_with_a_fare():
-    rows = ok(call("Offline_Territory_Marketwise_Get_Filter", me(BM, TerritoryBreakUpId="11001")))["responseData"]
+    rows = ok(call("Offline_Territory_Marketwise_Get_Filter", signed_in(BM, TerritoryBreakUpId="11001")))["responseData"]
     assert [r["TerritoryBreakupId"] for r in rows] == ["11001|11001", "11001|11003"]  # 11001|11002 has a fare
 
 
 def test_notifications_newest_first_with_names():
-    rows = ok(call("Get_Notification_Details", me(BM)))["responseData"]
+    rows = ok(call("Get_Notification_Details", signed_in(BM)))["responseData"]
     assert [(r["MessageId"], r["SenderEmployeeName"], r["EventName"], r["ReceiverEmployeeName"], r["CreatedDateTime"]) for r in rows] == [
         ("11001", "Rina Vaid", "Rina Vaid approved your tour plan", "Bhavin Vasa", "02/01/2031"),
         ("11002", "Rina Vaid", "Rina Vaid rejected your tour plan", "Bhavin Vasa", "01/01/2031")]
 
 
 def test_notification_read_and_unread_again():
-    ok(call("Notification_Status_Update", me(BM, NotificationDetails=[{"MessageId": "11002", "Status": "true"}])))
+    ok(call("Notification_Status_Update", signed_in(BM, NotificationDetails=[{"MessageId": "11002", "Status": "true"}])))
     assert sql("SELECT Status FROM NotificationDetails WHERE MessageId = 11002") == [["Read"]]
-    ok(call("Notification_Status_Update", me(BM, NotificationDetails=[{"MessageId": "11002", "Status": "false"}])))
+    ok(call("Notification_Status_Update", signed_in(BM, NotificationDetails=[{"MessageId": "11002", "Status": "false"}])))
     assert sql("SELECT Status FROM NotificationDetails WHERE MessageId = 11002") == [["Unread"]]
 
 
 def test_popup_message_seen_once():
     sql("DELETE FROM PopUpMessageEmployeeDetails WHERE EmployeeId = 11004")
     for _ in range(2):
-        ok(call("Employee_Pop_Message_Status", me(BM, MessageDetails=[{"MessageId": "11001", "Status": "true"}])))
-    ok(call("Employee_Pop_Message_Status", me(BM, MessageDetails=[{"MessageId": "11002", "Status": "false"}])))
+        ok(call("Employee_Pop_Message_Status", signed_in(BM, MessageDetails=[{"MessageId": "11001", "Status": "true"}])))
+    ok(call("Employee_Pop_Message_Status", signed_in(BM, MessageDetails=[{"MessageId": "11002", "Status": "false"}])))
     assert sql("SELECT MessageId FROM PopUpMessageEmployeeDetails WHERE EmployeeId = 11004") == [["11001"]]
 
 
 def test_parent_sees_the_unfinished_visits_of_the_day():
-    rows = ok(call("Get_Visit_Information_By_Parent", me(RM, TourPlanDate="2031-01-10")))["responseData"]
+    rows = ok(call("Get_Visit_Information_By_Parent", signed_in(RM, TourPlanDate="2031-01-10")))["responseData"]
     assert rows == [{"BusinessPartnerName": "Asha Vakil", "RegionManagerName": "Rina Vaid", "BusinessManagerName": "Bhavin Vasa"}]
 
 
@@ -250,25 +241,25 @@ def test_missing_fields_are_reported():
     assert visit("Visit_Detail_POB_Photos_Save", BM, TourPlanDetailId="11001", RetailerPhoto="", RetailerPhotoName="x") == [
         {"Status": "error", "StatusMsg": "PhotoType Missing"}]
     assert visit("Master_Stockist_Of_BM_By_Parent", RM) == [{"Status": "error", "StatusMsg": "BMEmployeeId Missing"}]
-    assert call("Get_5_Days_TourVisit_Statistics_By_NSM_4_ZM", me(NSM)) == [{"Status": "error", "StatusMsg": "ZMEmployeeId Missing"}]
-    assert call("Get_Visit_Information_By_Parent", me(RM)) == [{"Status": "error", "StatusMsg": "TourPlanDate Missing"}]
-    assert call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", me(RM, BusinessPartnerList=[{"BusinessPartnerId": "0"}])) == [
+    assert call("Get_5_Days_TourVisit_Statistics_By_NSM_4_ZM", signed_in(NSM)) == [{"Status": "error", "StatusMsg": "ZMEmployeeId Missing"}]
+    assert call("Get_Visit_Information_By_Parent", signed_in(RM)) == [{"Status": "error", "StatusMsg": "TourPlanDate Missing"}]
+    assert call("BusinessPartner_Get_List_4_FieldVisit_By_RMZM", signed_in(RM, BusinessPartnerList=[{"BusinessPartnerId": "0"}])) == [
         {"Status": "error", "StatusMsg": "SearchText Missing"}]
 
 
 def test_nothing_found_is_reported():
-    assert call("Get_Notification_Details", me(BM2)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
-    assert call("Get_Patch_By_EmployeeId", me(BM2)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
-    assert call("Get_Visit_Information_By_Parent", me(RM, TourPlanDate="2031-01-11")) == [{"Status": "error", "StatusMsg": "No Records Found."}]
-    assert call("Get_1_Days_TourVisit_Statistics_4_RM", me(BM)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
+    assert call("Get_Notification_Details", signed_in(BM2)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
+    assert call("Get_Patch_By_EmployeeId", signed_in(BM2)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
+    assert call("Get_Visit_Information_By_Parent", signed_in(RM, TourPlanDate="2031-01-11")) == [{"Status": "error", "StatusMsg": "No Records Found."}]
+    assert call("Get_1_Days_TourVisit_Statistics_4_RM", signed_in(BM)) == [{"Status": "error", "StatusMsg": "No Records Found."}]
 
 
 def test_wrong_session_is_refused():
-    request = me(ZM)
+    request = signed_in(ZM)
     request["SessionID"] = "stale"
     assert call("Get_1_Days_TourVisit_Statistics_By_ZM_4_BM", request) == [
         {"Status": "error", "StatusMsg": "Invalid SessionId or SessionId is not valid."}]
-    request = me(BM, ProductId="11001", BusinessPartnerId="11001")
+    request = signed_in(BM, ProductId="11001", BusinessPartnerId="11001")
     request["SessionID"] = "stale"
     assert call("Visit_Detail_Product_Wishlist_Delete", request, service="visit") == [
         {"Status": "error", "StatusMsg": "Invalid SessionId or SessionId is not valid."}]
