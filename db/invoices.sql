@@ -355,14 +355,30 @@ END //
 -- Attendance of a day: how many business partners of the employee's tour plan of the day it met (0: absent).
 CREATE PROCEDURE BM_Reports_Attendance_Statistics(IN iDay INT, IN iMonth INT, IN iYear INT, IN EmployeeId BIGINT)
 BEGIN
-    SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-    WHERE t.EmployeeId = EmployeeId AND d.IsMeetingFinished = 1 AND t.TourPlanDate = MAKEDATE(iYear, 1) + INTERVAL (iMonth - 1) MONTH + INTERVAL (iDay - 1) DAY;
+    SELECT Employee_Day_Partners(EmployeeId, MAKEDATE(iYear, 1) + INTERVAL (iMonth - 1) MONTH + INTERVAL (iDay - 1) DAY, 1);
 END //
 
 CREATE PROCEDURE RM_Reports_Attendance_Statistics(IN iDay INT, IN iMonth INT, IN iYear INT, IN EmployeeId BIGINT)
 BEGIN
     CALL BM_Reports_Attendance_Statistics(iDay, iMonth, iYear, EmployeeId);
 END //
+DELIMITER ;
+
+DROP FUNCTION IF EXISTS Employee_Day_Partners;
+DROP FUNCTION IF EXISTS Employee_Day_Orders;
+DROP FUNCTION IF EXISTS Employee_Day_OrderValue;
+DELIMITER //
+-- How many business partners the employee's tour plan of the day holds (MetOnly: only those it met).
+CREATE FUNCTION Employee_Day_Partners(EmployeeId BIGINT, TourDate DATE, MetOnly BOOL) RETURNS BIGINT READS SQL DATA
+RETURN (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
+        WHERE t.EmployeeId = EmployeeId AND t.TourPlanDate = TourDate AND (NOT MetOnly OR d.IsMeetingFinished = 1)) //
+
+-- How many orders the employee took that day, and their value.
+CREATE FUNCTION Employee_Day_Orders(EmployeeId BIGINT, OrderDay DATE) RETURNS BIGINT READS SQL DATA
+RETURN (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = OrderDay) //
+
+CREATE FUNCTION Employee_Day_OrderValue(EmployeeId BIGINT, OrderDay DATE) RETURNS DECIMAL(40,2) READS SQL DATA
+RETURN (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = OrderDay) //
 DELIMITER ;
 
 -- Tour-visit statistics of a day: the business partners planned (TotalBP) and visited (VisitBP), the orders taken.
@@ -376,13 +392,11 @@ CREATE PROCEDURE TourVisitEmployeeBusinessPartnerCount_Monthwise(IN EmployeeId B
 BEGIN
     DECLARE vDate DATE DEFAULT MAKEDATE(`Year`, 1) + INTERVAL (`Month` - 1) MONTH + INTERVAL (`Day` - 1) DAY;
     SELECT `Day` AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = EmployeeId AND t.TourPlanDate = vDate) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = EmployeeId AND t.TourPlanDate = vDate AND d.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(EmployeeId, vDate, 0) AS TotalBP,
+           Employee_Day_Partners(EmployeeId, vDate, 1) AS VisitBP,
            `Day` AS iDay, `Month` AS iMonth, `Year` AS iYear, EmployeeId AS EmployeeId,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderValue;
+           Employee_Day_Orders(EmployeeId, vDate) AS OrderCnt,
+           Employee_Day_OrderValue(EmployeeId, vDate) AS OrderValue;
 END //
 
 -- The RM's own field work of the day.
@@ -401,14 +415,12 @@ CREATE PROCEDURE TourVisitEmployeeBusinessPartnerCount_1Days_By_ZM_4_RM(IN Emplo
 BEGIN
     DECLARE vDate DATE DEFAULT MAKEDATE(`Year`, 1) + INTERVAL (`Month` - 1) MONTH + INTERVAL (`Day` - 1) DAY;
     SELECT ROW_NUMBER() OVER (ORDER BY r.EmployeeId) AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = r.EmployeeId AND t.TourPlanDate = vDate) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail d ON d.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = r.EmployeeId AND t.TourPlanDate = vDate AND d.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(r.EmployeeId, vDate, 0) AS TotalBP,
+           Employee_Day_Partners(r.EmployeeId, vDate, 1) AS VisitBP,
            `Day` AS iDay, `Month` AS iMonth, `Year` AS iYear, r.EmployeeId,
            CONCAT(r.FirstName, ' ', r.LastName) AS EmpName, r.EmployeeCode,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = r.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = r.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderValue
+           Employee_Day_Orders(r.EmployeeId, vDate) AS OrderCnt,
+           Employee_Day_OrderValue(r.EmployeeId, vDate) AS OrderValue
     FROM EmployeeMaster r
     JOIN Designation g ON g.DesignationId = r.DesignationId
     WHERE r.ParentEmployeeId = EmployeeId AND r.IsActive = 1 AND g.ShortName = 'RM'

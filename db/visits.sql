@@ -267,13 +267,11 @@ BEGIN
     WITH RECURSIVE days AS (SELECT 1 AS n UNION ALL SELECT n + 1 FROM days WHERE n < 10),
     cal AS (SELECT n, CURDATE() - INTERVAL (10 - n) DAY AS d FROM days)
     SELECT cal.n AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = EmployeeId AND t.TourPlanDate = cal.d) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = EmployeeId AND t.TourPlanDate = cal.d AND x.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(EmployeeId, cal.d, 0) AS TotalBP,
+           Employee_Day_Partners(EmployeeId, cal.d, 1) AS VisitBP,
            DAY(cal.d) AS iDay, MONTH(cal.d) AS iMonth, YEAR(cal.d) AS iYear, EmployeeId AS EmployeeId,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = cal.d) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = EmployeeId AND DATE(o.OrderDate) = cal.d) AS OrderValue
+           Employee_Day_Orders(EmployeeId, cal.d) AS OrderCnt,
+           Employee_Day_OrderValue(EmployeeId, cal.d) AS OrderValue
     FROM cal ORDER BY cal.n;
 END //
 
@@ -283,14 +281,12 @@ BEGIN
     WITH RECURSIVE days AS (SELECT 1 AS n UNION ALL SELECT n + 1 FROM days WHERE n < 10),
     cal AS (SELECT n, CURDATE() - INTERVAL (10 - n) DAY AS d FROM days)
     SELECT cal.n AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = cal.d) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = cal.d AND x.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(b.EmployeeId, cal.d, 0) AS TotalBP,
+           Employee_Day_Partners(b.EmployeeId, cal.d, 1) AS VisitBP,
            DAY(cal.d) AS iDay, MONTH(cal.d) AS iMonth, YEAR(cal.d) AS iYear, b.EmployeeId,
            CONCAT(b.FirstName, ' ', b.LastName) AS EmpName, b.EmployeeCode,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = cal.d) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = cal.d) AS OrderValue
+           Employee_Day_Orders(b.EmployeeId, cal.d) AS OrderCnt,
+           Employee_Day_OrderValue(b.EmployeeId, cal.d) AS OrderValue
     FROM EmployeeMaster b
     JOIN Designation g ON g.DesignationId = b.DesignationId
     CROSS JOIN cal
@@ -303,14 +299,12 @@ CREATE PROCEDURE TourVisitEmployeeBusinessPartnerCount_1Days_By_RM(IN EmployeeId
 BEGIN
     DECLARE vDate DATE DEFAULT MAKEDATE(`Year`, 1) + INTERVAL (`Month` - 1) MONTH + INTERVAL (`Day` - 1) DAY;
     SELECT ROW_NUMBER() OVER (ORDER BY b.EmployeeId) AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = vDate) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = vDate AND x.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(b.EmployeeId, vDate, 0) AS TotalBP,
+           Employee_Day_Partners(b.EmployeeId, vDate, 1) AS VisitBP,
            `Day` AS iDay, `Month` AS iMonth, `Year` AS iYear, b.EmployeeId,
            CONCAT(b.FirstName, ' ', b.LastName) AS EmpName, b.EmployeeCode,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderValue
+           Employee_Day_Orders(b.EmployeeId, vDate) AS OrderCnt,
+           Employee_Day_OrderValue(b.EmployeeId, vDate) AS OrderValue
     FROM EmployeeMaster b
     JOIN Designation g ON g.DesignationId = b.DesignationId
     WHERE b.ParentEmployeeId = EmployeeId AND b.IsActive = 1 AND g.ShortName = 'BM'
@@ -327,14 +321,12 @@ BEGIN
         SELECT e.EmployeeId FROM EmployeeMaster e JOIN team ON e.ParentEmployeeId = team.EmployeeId
     )
     SELECT ROW_NUMBER() OVER (ORDER BY b.EmployeeId) AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = vDate) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = b.EmployeeId AND t.TourPlanDate = vDate AND x.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(b.EmployeeId, vDate, 0) AS TotalBP,
+           Employee_Day_Partners(b.EmployeeId, vDate, 1) AS VisitBP,
            `Day` AS iDay, `Month` AS iMonth, `Year` AS iYear, b.EmployeeId,
            CONCAT(b.FirstName, ' ', b.LastName) AS EmpName, b.EmployeeCode,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = b.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderValue
+           Employee_Day_Orders(b.EmployeeId, vDate) AS OrderCnt,
+           Employee_Day_OrderValue(b.EmployeeId, vDate) AS OrderValue
     FROM team JOIN EmployeeMaster b ON b.EmployeeId = team.EmployeeId
     JOIN Designation g ON g.DesignationId = b.DesignationId
     WHERE b.IsActive = 1 AND g.ShortName = 'BM'
@@ -353,14 +345,12 @@ CREATE PROCEDURE TourVisitEmployeeBusinessPartnerCount_5Days_By_NSM_4_ZM_By_ZMId
 BEGIN
     DECLARE vDate DATE DEFAULT MAKEDATE(`Year`, 1) + INTERVAL (`Month` - 1) MONTH + INTERVAL (`Day` - 1) DAY;
     SELECT 1 AS Rownumber,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = z.EmployeeId AND t.TourPlanDate = vDate) AS TotalBP,
-           (SELECT COUNT(*) FROM TourPlan t JOIN TourPlanDetail x ON x.TourPlanId = t.TourPlanId
-            WHERE t.EmployeeId = z.EmployeeId AND t.TourPlanDate = vDate AND x.IsMeetingFinished = 1) AS VisitBP,
+           Employee_Day_Partners(z.EmployeeId, vDate, 0) AS TotalBP,
+           Employee_Day_Partners(z.EmployeeId, vDate, 1) AS VisitBP,
            `Day` AS iDay, `Month` AS iMonth, `Year` AS iYear, z.EmployeeId,
            CONCAT(z.FirstName, ' ', z.LastName) AS EmpName, z.EmployeeCode,
-           (SELECT COUNT(*) FROM OrderMaster o WHERE o.EmployeeId = z.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderCnt,
-           (SELECT SUM(o.TotalAmount) FROM OrderMaster o WHERE o.EmployeeId = z.EmployeeId AND DATE(o.OrderDate) = vDate) AS OrderValue
+           Employee_Day_Orders(z.EmployeeId, vDate) AS OrderCnt,
+           Employee_Day_OrderValue(z.EmployeeId, vDate) AS OrderValue
     FROM EmployeeMaster z WHERE z.EmployeeId = ZMEmployeeId AND z.IsActive = 1;
 END //
 DELIMITER ;
