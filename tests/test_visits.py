@@ -155,6 +155,19 @@ def test_zm_sees_today_of_each_rm():
     assert [(r["EmployeeId"], r["EmployeeCode"], r["Attendance"]) for r in rows] == [("11003", "VRM11003", "A")]
 
 
+def test_team_statistics_show_an_approved_leave_starting_today():
+    sql("REPLACE INTO EmployeeLeave (EmployeeLeaveId, EmployeeId, StartDate, EndDate, LeaveStatus) VALUES "
+        + ", ".join("(%d, %d, CURDATE(), CURDATE() + INTERVAL 1 DAY, 'Approved')" % (e, e) for e in (11002, 11003, 11005)))
+    answers = [ok(call(operation, signed_in(employee, **fields)))["responseData"] for operation, employee, fields in (
+        ("Get_1_Days_TourVisit_Statistics_By_ZM_4_RM", ZM, {}), ("Get_1_Days_TourVisit_Statistics_By_ZM_4_BM", ZM, {}),
+        ("Get_1_Days_TourVisit_Statistics_By_NSM_4_BM", NSM, {}), ("Get_5_Days_TourVisit_Statistics_By_NSM_4_ZM", NSM, {"ZMEmployeeId": "11002"}),
+        ("Get_1_Days_TourVisit_Statistics_By_NSM_4_ZM_Wise_RM", NSM, {"ZMEmployeeId": "11002"}))]
+    sql("DELETE FROM EmployeeLeave WHERE EmployeeLeaveId IN (11002, 11003, 11005)")
+    on_leave = [(r["EmployeeId"], r["Attendance"], r["OrderCnt"]) for rows in answers for r in rows
+                if r["EmployeeId"] != str(BM) and r["sDay"] == str(TODAY.day)]
+    assert on_leave == [("11003", "L", "0"), ("11005", "L", "0"), ("11005", "L", "0"), ("11002", "L", "0"), ("11003", "L", "0")]
+
+
 def test_zm_sees_the_month_of_a_bm_with_sundays_off():
     answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZM", signed_in(ZM, Month="1", Year="2031",
                                                                      EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]

@@ -109,11 +109,11 @@ namespace SynoLia
                                             {
                                                 try
                                                 {
-                                                    if (Convert.ToDateTime(dr2["StartDate"].ToString()).Day.ToString() == dr["iDay"].ToString())
+                                                    if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Day.ToString() == dr["iDay"].ToString())
                                                     {
-                                                        if (Convert.ToDateTime(dr2["StartDate"].ToString()).Month.ToString() == dr["iMonth"].ToString())
+                                                        if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Month.ToString() == dr["iMonth"].ToString())
                                                         {
-                                                            if (Convert.ToDateTime(dr2["StartDate"].ToString()).Year.ToString() == dr["iYear"].ToString())
+                                                            if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Year.ToString() == dr["iYear"].ToString())
                                                             {
                                                                 newRow.Add("Attendance", "L");
                                                                 isLeave = true;
@@ -331,11 +331,11 @@ namespace SynoLia
                                                 {
                                                     try
                                                     {
-                                                        if (Convert.ToDateTime(dr2["StartDate"].ToString()).Day == i)
+                                                        if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Day == i)
                                                         {
-                                                            if (Convert.ToDateTime(dr2["StartDate"].ToString()).Month == j)
+                                                            if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Month == j)
                                                             {
-                                                                if (Convert.ToDateTime(dr2["StartDate"].ToString()).Year == k)
+                                                                if (DateTime.ParseExact(dr2["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Year == k)
                                                                 {
                                                                     newRow.Add("Attendance", "L");
                                                                     isLeave = true;

@@ -105,13 +105,13 @@ namespace SynoLia
                                         {
                                             try
                                             {
-                                                var sDateDay = Convert.ToDateTime(drLeave["StartDate"].ToString()).Day;
+                                                var sDateDay = DateTime.ParseExact(drLeave["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Day;
                                                 if (sDateDay.ToString() == dr["iDay"].ToString())
                                                 {
-                                                    var sStartDateMonth = Convert.ToDateTime(drLeave["StartDate"].ToString()).Month;
+                                                    var sStartDateMonth = DateTime.ParseExact(drLeave["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Month;
                                                     if (sStartDateMonth.ToString() == dr["iMonth"].ToString())
                                                     {
-                                                        var sStartDateYear = Convert.ToDateTime(drLeave["StartDate"].ToString()).Year;
+                                                        var sStartDateYear = DateTime.ParseExact(drLeave["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Year;
                                                         if (sStartDateYear.ToString() == dr["iYear"].ToString())
                                                         {
                                                             retVal.Add("Attendance", "L");

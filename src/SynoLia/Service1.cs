@@ -95,11 +95,11 @@ namespace SynoLia
                                         {
                                             try
                                             {
-                                                if ((Convert.ToDateTime(drr["StartDate"].ToString()).Day).ToString() == dr["iDay"].ToString())
+                                                if ((DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Day).ToString() == dr["iDay"].ToString())
                                                 {
-                                                    if ((Convert.ToDateTime(drr["StartDate"].ToString()).Month).ToString() == dr["iMonth"].ToString())
+                                                    if ((DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Month).ToString() == dr["iMonth"].ToString())
                                                     {
-                                                        if (Convert.ToDateTime(drr["StartDate"].ToString()).Year.ToString() == dr["iYear"].ToString())
+                                                        if (DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Year.ToString() == dr["iYear"].ToString())
                                                         {
                                                             row.Add("Attendance", "L");
                                                             IsLeaveCheck = true;
@@ -269,11 +269,11 @@ namespace SynoLia
                                             {
                                                 try
                                                 {
-                                                    if ((Convert.ToDateTime(drr["StartDate"].ToString()).Day).ToString() == dr["iDay"].ToString())
+                                                    if ((DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Day).ToString() == dr["iDay"].ToString())
                                                     {
-                                                        if ((Convert.ToDateTime(drr["StartDate"].ToString()).Month).ToString() == dr["iMonth"].ToString())
+                                                        if ((DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Month).ToString() == dr["iMonth"].ToString())
                                                         {
-                                                            if (Convert.ToDateTime(drr["StartDate"].ToString()).Year.ToString() == dr["iYear"].ToString())
+                                                            if (DateTime.ParseExact(drr["StartDate"].ToString(), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).Year.ToString() == dr["iYear"].ToString())
                                                             {
                                                                 row.Add("Attendance", "L");
                                                                 IsLeaveCheck = true;
