@@ -399,10 +399,13 @@ BEGIN
            Employee_Day_OrderValue(EmployeeId, vDate) AS OrderValue;
 END //
 
--- The RM's own field work of the day.
+-- The employee's own field work of the day: its row only when a tour plan stands on that day.
 CREATE PROCEDURE TourVisitEmployeeBusinessPartnerCount_1Days_JoinFieldWork_By_RM(IN EmployeeId BIGINT, IN `Day` INT, IN `Month` INT, IN `Year` INT)
 BEGIN
-    CALL TourVisitEmployeeBusinessPartnerCount_Monthwise(EmployeeId, `Day`, `Month`, `Year`);
+    IF EXISTS (SELECT 1 FROM TourPlan t WHERE t.EmployeeId = EmployeeId
+               AND t.TourPlanDate = MAKEDATE(`Year`, 1) + INTERVAL (`Month` - 1) MONTH + INTERVAL (`Day` - 1) DAY) THEN
+        CALL TourVisitEmployeeBusinessPartnerCount_Monthwise(EmployeeId, `Day`, `Month`, `Year`);
+    END IF;
 END //
 
 CREATE PROCEDURE Employee_Tour_Visit_Statistics_DateWise(IN EmployeeId BIGINT, IN `Day` INT, IN `Month` INT, IN `Year` INT)

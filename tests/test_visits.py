@@ -141,7 +141,8 @@ def test_nsm_sees_the_month_of_a_bm_with_holiday_and_leave():
     assert [(e["EmployeeId"], e["EmployeeDetail"]) for e in answer] == [("11005", "Bela Virani (BM - Visitpur)")]
     month = answer[0]["MonthWise"]
     assert (len(month), month[14]["Attendance"], month[15]["Attendance"]) == (31, "H", "L")
-    assert (answer[0]["TotalHoliday"], answer[0]["TotalLeave"], answer[0]["TotalAbsent"]) == ("1", "1", "29")
+    totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
+    assert (totals, month[4]["Attendance"]) == (["4", "1", "1", "25", "0"], "WO")  # Sundays without field work are off
 
 
 def test_zm_sees_today_of_every_bm(todays_plan):
@@ -180,7 +181,9 @@ def test_rm_sees_the_month_of_a_bm():
     answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZMRM", signed_in(RM, Month="1", Year="2031",
                                                                        EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
     assert answer[0]["EmployeeDetail"] == "Bela Virani (VBM11005)"
-    assert [answer[0]["MonthWise"][d]["Attendance"] for d in (9, 14, 15)] == ["A", "H", "L"]
+    assert [answer[0]["MonthWise"][d]["Attendance"] for d in (4, 9, 14, 15)] == ["WO", "A", "H", "L"]
+    totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
+    assert totals == ["4", "1", "1", "25", "0"]
 
 
 # ---------- one test a job: lists and notifications ----------
