@@ -323,16 +323,17 @@ BEGIN
     SELECT ROW_COUNT();
 END //
 
--- One status of a visit (1 started, 2 reached, 3 meeting started, 4 meeting over, 5/6 ended otherwise); at 4 the
--- detail's meeting is finished.
+-- One status of a visit (1 started, 2 reached, 3 meeting started, 4 meeting over, 5/6 ended otherwise), kept for the
+-- employee whose plan the detail is; at 4 the detail's meeting is finished.
 CREATE PROCEDURE Visit_Detail_Latitude_Longitude_From_APP_Save_new(IN TourPlanDetailId BIGINT, IN TourStartDateTime DATETIME,
     IN TourReachedDestinationDateTime DATETIME, IN TourMeetingStartedDateTime DATETIME, IN TourEndDateTime DATETIME,
     IN Latitude VARCHAR(50), IN Longitude VARCHAR(50), IN BMMeetingOptionId INT, IN VisitStatus INT, IN OtherRemark VARCHAR(500),
     IN KMTravelled DECIMAL(12,3), IN IsGPSEnable BOOL, IN IsBatteryStatus VARCHAR(50), IN TrackMode BOOL)
 BEGIN
-    INSERT INTO VisitDetail (TourPlanDetailId, TourStartDateTime, TourReachedDestinationDateTime, TourMeetingStartedDateTime,
+    INSERT INTO VisitDetail (TourPlanDetailId, EmployeeId, TourStartDateTime, TourReachedDestinationDateTime, TourMeetingStartedDateTime,
         TourEndDateTime, Latitude, Longitude, BMMeetingOptionId, VisitStatus, OtherRemark, KMTravelled, IsGPSEnable, IsBatteryStatus, TrackMode)
-    VALUES (TourPlanDetailId, TourStartDateTime, TourReachedDestinationDateTime, TourMeetingStartedDateTime,
+    VALUES (TourPlanDetailId, (SELECT t.EmployeeId FROM TourPlanDetail d JOIN TourPlan t ON t.TourPlanId = d.TourPlanId
+                               WHERE d.TourPlanDetailId = TourPlanDetailId), TourStartDateTime, TourReachedDestinationDateTime, TourMeetingStartedDateTime,
         TourEndDateTime, Latitude, Longitude, BMMeetingOptionId, VisitStatus, OtherRemark, KMTravelled, IsGPSEnable, IsBatteryStatus, TrackMode);
     IF VisitStatus = 4 THEN
         UPDATE TourPlanDetail d SET d.IsMeetingFinished = 1 WHERE d.TourPlanDetailId = TourPlanDetailId;

@@ -47,6 +47,16 @@ def rows(answer):
     return ok(answer)["responseData"]
 
 
+def log_visit(employee_id, detail, *positions):
+    """Logs the start, arrival and end of the visit of a plan detail at the positions (lat, lng) given, as the app does."""
+    sql("DELETE FROM VisitDetail WHERE TourPlanDetailId = %s" % detail)
+    for status, (latitude, longitude) in zip((1, 2, 4), positions):
+        ok(call("VisitDetail_Save_4_APP_v2", signed_in(employee_id, TourPlanDetailId=str(detail), TourStatus=str(status), Latitude=latitude,
+                                                       Longitude=longitude, BMMeetingOptionId="", OtherRemark="", PEmployeeId="",
+                                                       IsBatteryStatus="80", TrackMode="true", IsGPSEnable="true")))
+    return sql("SELECT SUM(KMTravelled) FROM VisitDetail WHERE TourPlanDetailId = %s" % detail)[0][0]
+
+
 def sql(query):
     """Runs SQL on the service's database; returns the rows as lists of strings."""
     out = subprocess.run(["mysql", "-N", "-B", "synolia", "-e", query], capture_output=True, text=True, check=True).stdout

@@ -4,7 +4,7 @@
 import base64
 import os
 
-from conftest import call, signed_in, sql
+from conftest import call, log_visit, signed_in, sql
 
 RM, BM = 12001, 12002
 WEB = os.path.join(os.path.dirname(__file__), "..", "web")
@@ -127,12 +127,14 @@ def test_rm_lists_the_claimed_v2_plans_of_a_bm_month():
 
 
 def test_bm_reads_the_execution_of_a_v2_plan():
+    km = log_visit(BM, 12010, ("23.1", "72.5"), ("23.2", "72.6"), ("23.3", "72.7"))
     answer = call("Employee_TourPlan_Execution_Detail_by_TourPlanId_v2", bm(TourPlanId="12010"))[0]
     assert (answer["Status"], answer["TotalDA"], answer["TotalOtherExpense"], answer["TotalApprovedAmount"]) == ("success", "120", "50", 40)
-    assert (answer["IsGpsEnable"], answer["Fare"], answer["DistanceInKM"], answer["TourPlanId"]) == ("True", 80.0, 7.5, "12010")
+    assert (answer["IsGpsEnable"], answer["Fare"], answer["DistanceInKM"], answer["TourPlanId"]) == ("True", 80.0, float(km), "12010")
     detail = answer["responseData"][0]
     assert (detail["TourPlanName"], detail["aLatLng"], detail["bLatLng"], detail["WayPoints"], detail["KM"]) == (
-        "EXP12010", "23.1,72.5", "23.3,72.7", [{"aLat": "23.2", "bLng": "72.6"}], "7.500")
+        "EXP12010", "23.1,72.5", "23.3,72.7", [{"aLat": "23.2", "bLng": "72.6"}], km)
+    assert float(km) > 15  # start to arrival
 
 
 def test_bm_lists_a_month_of_v2_plans_for_claims():

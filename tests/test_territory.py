@@ -4,7 +4,7 @@ import subprocess
 
 import pytest
 
-from conftest import call, rows, signed_in, sql
+from conftest import call, log_visit, rows, signed_in, sql
 
 RM, BM, BM2 = 13001, 13002, 13003
 DATA = os.path.join(os.path.dirname(__file__), "data", "territory.sql")
@@ -105,9 +105,11 @@ def test_rm_lists_a_bms_beats_waiting_for_approval():
 
 
 def test_rm_reads_a_bms_expense_claim_of_a_plan():
+    km = log_visit(BM, 13001, ("23.1", "72.5"), ("23.12", "72.54"), ("23.12", "72.54"))
     answer = call("BM_Expense_Approval_Detail_By_TourPlanId_N_RM_v2", signed_in(RM, BMEmployeeId=str(BM), TourPlanId="13001"))
     detail = rows(answer)[0]
-    assert (detail["BusinessName"], detail["aLatLng"], detail["bLatLng"], detail["KM"]) == ("Desai Medical", "23.1,72.5", "23.12,72.54", "7.500")
+    assert (detail["BusinessName"], detail["aLatLng"], detail["bLatLng"], detail["KM"]) == ("Desai Medical", "23.1,72.5", "23.12,72.54", km)
+    assert float(km) > 4
     assert (answer[0]["TotalDA"], answer[0]["Fare"], answer[0]["TotalOtherExpense"], answer[0]["IsGpsEnable"]) == ("250", "60.00", "85", True)
 
 

@@ -2,7 +2,7 @@
 -- First-version plans of May 2032 of BM 12002: 12001 met and claimed (visit logged, other expense 12001), 12002 not met
 -- yet, 12003 met and not claimed (other expense 12003), 12004 claimed (for the RM to approve, other expense 12004),
 -- 12005 claimed and approved, 12006 (July) not met yet. Second-version plans of June 2032 that BM 12002 takes part in: 12010 met and claimed
--- (visit logged, other expense 12010), 12011 other field work.
+-- (its visit logged by the test, other expense 12010), 12011 other field work.
 REPLACE INTO EmployeeMaster (EmployeeId, EmployeeCode, FirstName, LastName, EmailId, DesignationId, ParentEmployeeId, StateId, CityId, HeadQuater) VALUES
     (12001, 'EXRM12001', 'Esha', 'Kapur', 'exrm12001@example.com', 3, NULL, 1, 1, 'Ahmedabad'),
     (12002, 'EXBM12002', 'Eklavya', 'Desai', 'exbm12002@example.com', 4, 12001, 1, 1, 'Ahmedabad'),
@@ -29,10 +29,7 @@ REPLACE INTO TourPlanEmployee (TourPlanEmployeeId, TourPlanId, EmployeeId, IsApp
 REPLACE INTO TourPlanDetailEmployee (TourPlanDetailEmployeeId, TourPlanDetailId, TourPlanId, EmployeeId, IsApproved) VALUES (12010, 12010, 12010, 12002, 1);
 REPLACE INTO VisitDetail (VisitDetailId, TourPlanDetailId, EmployeeId, TourStartDateTime, TourEndDateTime, Latitude, Longitude, BMMeetingOptionId, VisitStatus, KMTravelled) VALUES
     (12001, 12001, 12002, '2032-05-10 09:00:00', NULL, '23.0225', '72.5714', NULL, 1, 0),
-    (12002, 12001, 12002, NULL, '2032-05-10 10:30:00', '23.0395', '72.5660', 12001, 4, 4.5),
-    (12010, 12010, 12002, '2032-06-10 09:00:00', NULL, '23.1', '72.5', NULL, 1, 0),
-    (12011, 12010, 12002, NULL, NULL, '23.2', '72.6', NULL, 2, 6),
-    (12012, 12010, 12002, NULL, '2032-06-10 11:00:00', '23.3', '72.7', 12001, 4, 1.5);
+    (12002, 12001, 12002, NULL, '2032-05-10 10:30:00', '23.0395', '72.5660', 12001, 4, 4.5);
 REPLACE INTO TourPlanExpense (TourplanExpenseId, EmployeeId, TourPlanId, TotalExpense, IsClaimed, DailyAllowance, Fare, IsApproved) VALUES
     (12001, 12002, 12001, 250, 1, 150, 200, 0), (12004, 12002, 12004, 180, 1, 150, 60, 0), (12005, 12002, 12005, 150, 1, 150, 0, 1),
     (12010, 12002, 12010, 170, 1, 120, 80, 0);

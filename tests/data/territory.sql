@@ -1,7 +1,7 @@
 -- Territories, beats and their approval: RM 13001 over BMs 13002 and 13003; area types; BM 13002's breakups (13001, 13002,
 -- approved) and a chart of one route; BM 13003's pending breakups (13003 to approve, 13004 to reject, 13005 to delete,
 -- 13006 for the RM to correct); BM 13002's partners in two areas, his beats (13001 with one partner, 13002 to approve, 13003 to delete);
--- a plan 13001 of BM 13002 with one visited detail, its claim and one other expense.
+-- a plan 13001 of BM 13002 with one detail (its visit logged by the test), its claim and one other expense.
 REPLACE INTO EmployeeMaster (EmployeeId, EmployeeCode, FirstName, LastName, EmailId, DesignationId, ParentEmployeeId, StateId, CityId, HeadQuater) VALUES
     (13001, 'TRM13001', 'Tara', 'Mistry', 'trm@example.com', 3, NULL, 1, 1, 'Ahmedabad'),
     (13002, 'TBM13002', 'Tejas', 'Barot', 'tbm@example.com', 4, 13001, 1, 1, 'Ahmedabad'),
@@ -28,8 +28,5 @@ REPLACE INTO TerritoryMarketBusinessPartner (TerritoryMarketBusinessPartnerId, T
     (13001, 13001, 13001, 1, 0);
 REPLACE INTO TourPlan (TourPlanId, EmployeeId, TourPlanDate, TourPlanName) VALUES (13001, 13002, '2031-02-03', 'Gota round');
 REPLACE INTO TourPlanDetail (TourPlanDetailId, TourPlanId, BusinessPartnerId, CustomerTypeId, IsStockist, IsMeetingFinished) VALUES (13001, 13001, 13001, 1, 0, 1);
-REPLACE INTO VisitDetail (VisitDetailId, TourPlanDetailId, EmployeeId, TourStartDateTime, TourEndDateTime, Latitude, Longitude, VisitStatus, KMTravelled) VALUES
-    (13001, 13001, 13002, '2031-02-03 09:00:00', NULL, '23.1000', '72.5000', 1, 0),
-    (13002, 13001, 13002, NULL, '2031-02-03 11:00:00', '23.1200', '72.5400', 4, 7.5);
 REPLACE INTO TourPlanExpense (TourplanExpenseId, EmployeeId, TourPlanId, TotalExpense, IsClaimed, DailyAllowance, Fare) VALUES (13001, 13002, 13001, 395, 1, 250, 60);
 REPLACE INTO TourPlanOtherExpense (TourPlanOtherExpenseId, TourPlanId, ExpenseAmount, Remark) VALUES (13001, 13001, 85, 'Parking');
