@@ -202,11 +202,13 @@ DELIMITER ;
 
 DROP PROCEDURE IF EXISTS EmployeeMaster_Get;
 DELIMITER //
--- The employee's record with the names of its designation, place and head quarter.
+-- The employee's record with the names of its designation, place and head quarter, and its parent's code.
 CREATE PROCEDURE EmployeeMaster_Get(IN EmployeeId BIGINT)
 BEGIN
-    SELECT e.*, d.DesignationName, s.StateName, c.CityName, a.CityAreaName AS AreaName, h.HQName AS HqName, h.HQCode AS HqCode
+    SELECT e.*, d.DesignationName, s.StateName, c.CityName, a.CityAreaName AS AreaName, h.HQName AS HqName, h.HQCode AS HqCode,
+           p.EmployeeCode AS ParentEmployeeCode
     FROM EmployeeMaster e
+    LEFT JOIN EmployeeMaster p ON p.EmployeeId = e.ParentEmployeeId
     LEFT JOIN Designation d ON d.DesignationId = e.DesignationId
     LEFT JOIN StateMaster s ON s.StateId = e.StateId
     LEFT JOIN CityMaster c ON c.CityId = e.CityId

@@ -388,7 +388,10 @@ CREATE PROCEDURE BusinessPartnerMaster_Get(IN BusinessPartnerId BIGINT)
 BEGIN
     SELECT bp.BusinessPartnerId, bp.BusinessPartnerCode, bp.FirstName, bp.LastName, bp.FirmName, bp.CustomerTypeId,
            bp.EmployeeId, bp.StateId, bp.CityId, bp.CityAreaId, bp.Address, bp.EmailId, bp.MobileNo, bp.MobileNo AS Phone1, bp.Latitude,
-           bp.Longitude, bp.IsApproved, bp.IsActive
+           bp.Longitude, bp.IsApproved, bp.IsActive, bp.MiddleName, IFNULL(bp.RegistrationDate, bp.CreatedDate) AS RegistrationDate,
+           bp.SchemeOpted, bp.Phone2, bp.Address AS Address1, bp.Address2, bp.Landmark, bp.PinCode, bp.AreaTerritoryId, bp.PANCardNo, bp.DLNo,
+           bp.Remark, bp.BestDaytoVisit, bp.BusinessCapacity, bp.Clasification, bp.CreditDays, bp.CreditLimit, bp.SiteLocation,
+           bp.CaptureLocation, bp.SchemeId, bp.CreatedDate AS CreatedDateTime
     FROM BusinessPartnerMaster bp WHERE bp.BusinessPartnerId = BusinessPartnerId;
 END //
 

@@ -117,7 +117,8 @@ def test_rm_approves_a_claim_and_its_other_expenses():
 
 def test_bm_scans_the_parent_for_joint_field_work():
     answer = call("BM_Scan_For_JointFieldWork", bm(ParentEmployeeId=str(RM), TourPlanDetailId="12010"))
-    assert answer == [{"responseData": [{"EmployeeCode": "EXRM12001", "FirstName": "Esha", "DesignationName": "Region Manager"}], "Status": "success"}]
+    assert answer == [{"responseData": [{"EmployeeCode": "EXRM12001", "FirstName": "Esha", "DesignationName": "Region Manager", "ParentEmployeeCode": "ZM001"}],
+                       "Status": "success"}]
 
 
 def test_rm_lists_the_claimed_v2_plans_of_a_bm_month():

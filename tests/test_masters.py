@@ -155,6 +155,12 @@ def test_partner_updates_its_profile_and_places_are_found_by_name():
     assert sql("SELECT FirmName, MobileNo, StateId, CityId, CityAreaId, DATE(RegistrationDate), SchemeOpted, Latitude "
                "FROM BusinessPartnerMaster WHERE BusinessPartnerId = 4002") == [
         ["Rana Pharma Plus", "9000004999", "4001", "4001", "4002", "2024-01-15", "1", "23.02250000"]]
+    saved = ok("BP_Get_By_BusinessPartnerId", bp(4002))[0]
+    created = sql("SELECT DATE_FORMAT(CreatedDate, '%d/%m/%Y') FROM BusinessPartnerMaster WHERE BusinessPartnerId = 4002")[0][0]
+    assert {k: saved[k] for k in ("RegistrationDate", "CreatedDateTime", "SchemeOpted", "Address1", "MiddleName", "PinCode", "PANCardNo", "DLNo",
+                                  "BestDaytoVisit", "Clasification", "CreditLimit", "SiteLocation")} == dict(
+        RegistrationDate="15/01/2024", CreatedDateTime=created, SchemeOpted="Yes", Address1="New Lake Road", MiddleName="K", PinCode="380009",
+        PANCardNo="ABCDE1234F", DLNo="DL-1", BestDaytoVisit="Monday", Clasification="A", CreditLimit="50000", SiteLocation="Lake")
 
 
 EMPLOYEE = dict(FirstName="Kiran", MiddleName="P", LastName="Joshi", Gender="Male", DateOfBirth="05/06/1990", MaritalStatus="Married",

@@ -1,10 +1,10 @@
--- Expenses: RM 12001 with BMs 12002 and 12003, the BM's partners, expense types (12002 inactive).
+-- Expenses: RM 12001 (under ZM 2) with BMs 12002 and 12003, the BM's partners, expense types (12002 inactive).
 -- First-version plans of May 2032 of BM 12002: 12001 met and claimed (visit logged, other expense 12001), 12002 not met
 -- yet, 12003 met and not claimed (other expense 12003), 12004 claimed (for the RM to approve, other expense 12004),
 -- 12005 claimed and approved, 12006 (July) not met yet. Second-version plans of June 2032 that BM 12002 takes part in: 12010 met and claimed
 -- (its visit logged by the test, other expense 12010), 12011 other field work.
 REPLACE INTO EmployeeMaster (EmployeeId, EmployeeCode, FirstName, LastName, EmailId, DesignationId, ParentEmployeeId, StateId, CityId, HeadQuater) VALUES
-    (12001, 'EXRM12001', 'Esha', 'Kapur', 'exrm12001@example.com', 3, NULL, 1, 1, 'Ahmedabad'),
+    (12001, 'EXRM12001', 'Esha', 'Kapur', 'exrm12001@example.com', 3, 2, 1, 1, 'Ahmedabad'),
     (12002, 'EXBM12002', 'Eklavya', 'Desai', 'exbm12002@example.com', 4, 12001, 1, 1, 'Ahmedabad'),
     (12003, 'EXBM12003', 'Ela', 'Mistry', 'exbm12003@example.com', 4, 12001, 1, 1, 'Ahmedabad');
 REPLACE INTO Login (LoginId, EmployeeId, DeviceID, IsFirstTimeLogin) VALUES (12001, 12001, 'device-1', 0), (12002, 12002, 'device-1', 0), (12003, 12003, 'device-1', 0);
