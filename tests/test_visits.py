@@ -40,6 +40,11 @@ def today_row(rows, employee_id):
             and r["sMonth"] == str(TODAY.month)][0]
 
 
+def month_totals(entry):
+    """An employee's month totals: week off, holiday, leave, absent, present."""
+    return [entry[k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
+
+
 # ---------- one test a job: visit.svc ----------
 
 def test_pob_photo_is_written_and_recorded():
@@ -141,8 +146,7 @@ def test_nsm_sees_the_month_of_a_bm_with_holiday_and_leave():
     assert [(e["EmployeeId"], e["EmployeeDetail"]) for e in answer] == [("11005", "Bela Virani (BM - Visitpur)")]
     month = answer[0]["MonthWise"]
     assert (len(month), month[14]["Attendance"], month[15]["Attendance"]) == (31, "H", "L")
-    totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
-    assert (totals, month[4]["Attendance"]) == (["4", "1", "1", "25", "0"], "WO")  # Sundays without field work are off
+    assert (month_totals(answer[0]), month[4]["Attendance"]) == (["4", "1", "1", "25", "0"], "WO")  # Sundays without field work are off
 
 
 def test_zm_sees_today_of_every_bm(todays_plan):
@@ -172,8 +176,7 @@ def test_team_statistics_show_an_approved_leave_starting_today():
 def test_zm_sees_the_month_of_a_bm_with_sundays_off():
     answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZM", signed_in(ZM, Month="1", Year="2031",
                                                                      EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
-    totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
-    assert totals == ["4", "1", "1", "25", "0"]  # Sundays 5, 12, 19, 26
+    assert month_totals(answer[0]) == ["4", "1", "1", "25", "0"]  # Sundays 5, 12, 19, 26
     assert answer[0]["MonthWise"][4]["Attendance"] == "WO"
 
 
@@ -182,8 +185,7 @@ def test_rm_sees_the_month_of_a_bm():
                                                                        EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]
     assert answer[0]["EmployeeDetail"] == "Bela Virani (VBM11005)"
     assert [answer[0]["MonthWise"][d]["Attendance"] for d in (4, 9, 14, 15)] == ["WO", "A", "H", "L"]
-    totals = [answer[0][k] for k in ("TotalWeekOff", "TotalHoliday", "TotalLeave", "TotalAbsent", "TotalPresent")]
-    assert totals == ["4", "1", "1", "25", "0"]
+    assert month_totals(answer[0]) == ["4", "1", "1", "25", "0"]
 
 
 # ---------- one test a job: lists and notifications ----------
