@@ -176,6 +176,10 @@ def test_rm_joins_a_visit_by_scanning_a_qr_code():
     assert answer == [{"Status": "success", "BusinessPartnerName": "Bharat Shah", "RegionManagerName": "Rita Rao", "StatusMsg": "success"}]
     assert sql("SELECT IsScanned FROM EmployeeQRCode WHERE QRCodeId = '9003-qr-open'") == [["1"]]
     assert sql("SELECT COUNT(*) FROM VisitEmployeeDetail WHERE TourPlanDetailId = 9002 AND EmployeeId = 9003") == [["1"]]
+    sql("UPDATE TourPlanDetail SET IsMeetingFinished = 1 WHERE TourPlanDetailId = 9002")
+    answer = call("Visit_Tour_Save_Join_FieldWork", signed_in(RM, RM, TourPlanDetailId="9002", PEmployeeId="9003"))
+    sql("UPDATE TourPlanDetail SET IsMeetingFinished = 0 WHERE TourPlanDetailId = 9002")
+    assert answer == [{"Status": "success", "StatusMsg": "success"}]
 
 
 # ---- rules and error paths ----

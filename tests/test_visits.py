@@ -106,11 +106,13 @@ def test_bm_statistics_of_ten_days(todays_plan):
 # ---------- one test a job: statistics of a team ----------
 
 def test_rm_sees_ten_days_of_each_bm(todays_plan):
+    sql("REPLACE INTO EmployeeLeave (EmployeeLeaveId, EmployeeId, StartDate, EndDate, LeaveStatus) VALUES (11005, 11005, CURDATE(), CURDATE(), 'Approved')")
     answer = ok(call("Get_10_Days_TourVisit_Statistics_4_RM", signed_in(RM)))["responseData"]
+    sql("DELETE FROM EmployeeLeave WHERE EmployeeLeaveId = 11005")
     assert [e["EmployeeId"] for e in answer] == ["11004", "11005"]
     last = answer[0]["TourStatistics"][-1]
-    # the code takes the attendance of the RM himself (who made no visit) for each BM's day
-    assert (last["TotalBP"], last["VisitBP"], last["Attendance"]) == ("2", "1", "A")
+    assert (last["TotalBP"], last["VisitBP"], last["Attendance"]) == ("2", "1", "P")
+    assert answer[1]["TourStatistics"][-1]["Attendance"] == "L"
 
 
 def test_rm_sees_today_of_each_bm(todays_plan):

@@ -88,7 +88,7 @@ namespace SynoLia
                             if (FeedBackImage.Trim().Length > 0)
                             {
                                 byte[] imageData = Convert.FromBase64String(FeedBackImage);
-                                imagePath = DateTime.Now.ToString("ddMMyyyyhhmmss") + ".jpg";
+                                imagePath = DateTime.Now.ToString("ddMMyyyyHHmmss") + "_" + Guid.NewGuid().ToString("N") + ".jpg";
                                 System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "feedback-image/" + imagePath), imageData);
                                 imagePath = sProfileDomainName + "feedback-image/" + imagePath;
                             }
