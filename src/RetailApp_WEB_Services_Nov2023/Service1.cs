@@ -377,6 +377,9 @@ namespace SynoLia
                         {
 
                             string[] paramNameArr1 = new string[] { "@StandardFareChartId", "@EmployeeId" };
+                            if (Helper.getParentEmployeeId(Convert.ToInt64(BMEmployeeId), connString) != Convert.ToInt64(EmployeeId))
+                                throw new Exception("Invalid BMEmployeeId.");
+
                             object[] paramValuesArr1 = new object[] { StandardFareChartId, Convert.ToInt64(BMEmployeeId) };
 
 
