@@ -121,7 +121,7 @@ namespace SynoLia
                                 DataRes.Add("Status", "success");
                                 Status1.Add(DataRes);
                                 result = objJss.Serialize(Status1);
-                                result = result.Replace(@"\", string.Empty);
+                                result = result.Replace(@"\u0026", @"&");
                             }
                             else
                             {
@@ -640,6 +640,13 @@ namespace SynoLia
 
                             if (dt1.Rows.Count > 0)
                             {
+                                HashSet<string> newRoutes = new HashSet<string>();
+                                foreach (DataRow dr0 in dt1.Rows)
+                                {
+                                    string[] tId = Convert.ToString(dr0["TerritoryBreakupId"]).Split('|');
+                                    if (Convert.ToInt64(dr0["StandardFareChartId"]) == 0 && (!newRoutes.Add(tId[0] + "|" + tId[1]) || Territory_Standard_Fare_CheckDuplicate_v2(Convert.ToInt64(EmployeeId), Convert.ToInt64(tId[0]), Convert.ToInt64(tId[1])) > 0))
+                                        throw new Exception("Territory Standard Fare Chart Detail already exists");
+                                }
                                 foreach (DataRow dr1 in dt1.Rows)
                                 {
                                     long StandardFareChartId = Convert.ToInt64(dr1["StandardFareChartId"]);

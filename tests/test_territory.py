@@ -190,13 +190,15 @@ def test_rm_approves_a_beat():
 
 
 def test_bm_saves_a_fare_chart_of_a_route_once_either_way():
-    def chart(route):
+    def chart(*routes):
         return signed_in(BM, IsActualFare="false", IsApproved="0", SFCDetails=[{"StandardFareChartId": "0", "TerritoryBreakupId": route, "TerritoryBreakupName": "",
-                                                                         "ModeOfTravel": "Bus", "DistanceInKM": "5", "Fare": "20", "TravelTypeId": ""}])
+                                                                         "ModeOfTravel": "Bus", "DistanceInKM": "5", "Fare": "20", "TravelTypeId": ""} for route in routes])
     assert call("Offline_TerritoryStandardFareChart_Save", chart("13001|13001"))[0]["Status"] == "success"
     assert sql("SELECT Fare, Status FROM TerritoryStandardFareChart WHERE EmployeeId = %d AND TerritoryBreakupId_From = 13001 AND TerritoryBreakupId_To = 13001" % BM) == [
         ["20.00", "Pending"]]
     assert error(call("Offline_TerritoryStandardFareChart_Save", chart("13002|13001"))) == "Territory Standard Fare Chart Detail already exists"
+    assert error(call("Offline_TerritoryStandardFareChart_Save", chart("13002|13002", "13002|13001"))) == "Territory Standard Fare Chart Detail already exists"
+    assert sql("SELECT COUNT(*) FROM TerritoryStandardFareChart WHERE EmployeeId = %d AND TerritoryBreakupId_From = 13002" % BM) == [["0"]]
 
 
 # ---- Rules and error paths ----
