@@ -399,6 +399,7 @@ namespace SynoLia
                             if (InvoiceImage.Trim().Length > 0)
                             {
                                 byteDe = Convert.FromBase64String(InvoiceImage);
+                                Convert.ToInt64(OrderId);
                                 filename = OrderId + "_" + EmployeeId.ToString() + ".jpg";
                                 System.IO.File.WriteAllBytes(System.IO.Path.Combine(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath, "invoiceImages", filename), byteDe);
                             }
