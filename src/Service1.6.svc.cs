@@ -140,7 +140,7 @@ namespace SynoLia
                                                         bool LeaveCheck = EmployeeLeave != DBNull.Value && Convert.ToInt16(EmployeeLeave) != 0 ? true : false; 
                                                         
                                                         
-                                                        object erHoliDay = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", new object[] { Convert.ToInt64(EmployeeId), Date, Month, dataRow["iYear"].ToString() });
+                                                        object erHoliDay = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", new object[] { Convert.ToInt64(dataRow["EmployeeId"]), Date, Month, dataRow["iYear"].ToString() });
                                                         if (erHoliDay != DBNull.Value ? Convert.ToInt32(erHoliDay) > 0 : false)
                                                         {
                                                             DateTime selectedDate = new DateTime(Convert.ToInt32(dataRow["iYear"].ToString()), Convert.ToInt32(Month), Convert.ToInt32(Date));

@@ -87,8 +87,11 @@ def test_rm_rewrites_the_details_of_a_bm_plan():
 
 
 def test_rm_views_a_bm_plan():
+    sql("UPDATE BusinessPartnerMaster SET FirmName = 'Shah''s Medical' WHERE BusinessPartnerId = 10001")
     answer = call("View_TourPlan_By_RM_v2", signed_in(*RM, TourPlanId="10001", BMEmployeeId="10004"))
+    sql("UPDATE BusinessPartnerMaster SET FirmName = 'Shah Medical' WHERE BusinessPartnerId = 10001")
     assert column(answer, "BusinessPartnerId") == ["10001", "10002"]
+    assert rows(answer)[0]["BusinessName"] == "Shah's Medical"
 
 
 def test_nsm_lists_the_bms_under_him():
