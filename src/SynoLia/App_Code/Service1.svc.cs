@@ -74,11 +74,11 @@ namespace SynoLia
                                     string expression = "EmployeeId='";
                                     DataRow[] foundRows = dtFilltered.Select(expression + Convert.ToInt64(drEMP["EmployeeId"]).ToString() + "'");
 
-                                    DataSet dsEmpLeaves = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", Convert.ToInt64(EmployeeID));
+                                    DataSet dsEmpLeaves = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", Convert.ToInt64(drEMP["EmployeeId"]));
 
+                                    objTStasticsList = new List<Dictionary<string, Object>>();
                                     if (Enumerable.Count(foundRows) > 0)
                                     {
-                                        objTStasticsList = new List<Dictionary<string, Object>>();
                                         for (int i = 0; i < Enumerable.Count(foundRows); i++)
                                         {
                                             tourstastics = new Dictionary<string, Object>();
@@ -89,17 +89,19 @@ namespace SynoLia
                                             tourstastics.Add("sMonth", foundRows[i]["iMonth"].ToString());
                                             tourstastics.Add("sYear", foundRows[i]["iYear"].ToString());
                                             tourstastics.Add("EmployeeId", foundRows[i]["EmployeeId"].ToString());
-                                            if (dsEmpLeaves.Tables[0].Rows.Count > 0)
+                                            bool isLeave = false;
+                                            foreach (DataRow drLeave in dsEmpLeaves.Tables[0].Rows)
                                             {
-                                                foreach (DataRow drLeave in dsEmpLeaves.Tables[0].Rows)
+                                                if (drLeave["StartDay"].ToString() == foundRows[i]["iDay"].ToString()
+                                                    && drLeave["startMonth"].ToString() == foundRows[i]["iMonth"].ToString()
+                                                    && drLeave["iYear"].ToString() == foundRows[i]["iYear"].ToString())
                                                 {
-                                                    if (drLeave["StartDay"].ToString() == foundRows[i]["iDay"].ToString()
-                                                        && drLeave["startMonth"].ToString() == foundRows[i]["iMonth"].ToString()
-                                                        && drLeave["iYear"].ToString() == foundRows[i]["iYear"].ToString())
-                                                    {
-                                                        tourstastics.Add("Attendance", "L");
-                                                    }
+                                                    isLeave = true;
                                                 }
+                                            }
+                                            if (isLeave)
+                                            {
+                                                tourstastics.Add("Attendance", "L");
                                             }
                                             else
                                             {
@@ -107,7 +109,7 @@ namespace SynoLia
                                                 int Month = Convert.ToInt32(foundRows[i]["iMonth"]);
                                                 int Year = Convert.ToInt32(foundRows[i]["iYear"]);
                                                 Object objAttendance = null;
-                                                objAttendance = SqlHelper.ExecuteScalar(connString, "RM_Reports_Attendance_Statistics", Day, Month, Year,EmployeeID);
+                                                objAttendance = SqlHelper.ExecuteScalar(connString, "RM_Reports_Attendance_Statistics", Day, Month, Year, Convert.ToString(drEMP["EmployeeId"]));
                                                 string attendance = Convert.ToString((objAttendance == System.DBNull.Value ? "A" : (objAttendance == null ? ("A") : (Convert.ToInt16(objAttendance.ToString()) == 0 ? "A" : "P"))));
                                                 tourstastics.Add("Attendance", attendance);
                                             }
@@ -121,7 +123,7 @@ namespace SynoLia
 
                                     objResponseList.Add(employee);
                                 }
-                                if (objTStasticsList.Count > 0)
+                                if (objResponseList.Any(e => ((List<Dictionary<string, Object>>)e["TourStatistics"]).Count > 0))
                                 {
                                     responsetourVisit = new Dictionary<string, Object>();
                                     responsetourVisit.Add("responseData", objResponseList);
