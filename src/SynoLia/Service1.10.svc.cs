@@ -85,7 +85,7 @@ namespace SynoLia
                                     DataSet dsLeave = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", Convert.ToInt64(dr["EmployeeId"].ToString()));
                                     DataRow[] oddRow1 = dsLeave.Tables[0].Select("StartDate='" + CheckSameDate + "'");
 
-                                    object isHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(EmployeeId), j, k, dr["iYear"].ToString());
+                                    object isHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(dr["EmployeeId"].ToString()), j, k, dr["iYear"].ToString());
                                     //check if holiday
                                     if(isHoliday != DBNull.Value && Convert.ToInt32(isHoliday) > 0)
                                     {
@@ -307,7 +307,7 @@ namespace SynoLia
                                         DataSet dsLeave = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", Convert.ToInt64(dr["EmployeeId"].ToString()));
                                         DataRow[] oddRow1 = dsLeave.Tables[0].Select("StartDate='" + CheckSameDate + "'");
 
-                                        object isHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(EmployeeId), jj, kk, dr["iYear"].ToString());
+                                        object isHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(dr["EmployeeId"].ToString()), jj, kk, dr["iYear"].ToString());
                                         //check if holiday
                                         if (isHoliday != DBNull.Value && Convert.ToInt32(isHoliday) > 0)
                                         {
