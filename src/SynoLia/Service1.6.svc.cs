@@ -88,7 +88,7 @@ namespace SynoLia
 
                                     routerrows.Add(routerrowsinnner);
                                     jsonStr = js.Serialize(routerrows);
-                                    jsonStr = jsonStr.Replace(@"\", string.Empty);
+                                    jsonStr = jsonStr.Replace(@"\u0026", "&");
                                 }
                                 else
                                 {
@@ -182,6 +182,11 @@ namespace SynoLia
                         {
                             long AuthenticationEmporLEmployeeId = Convert.ToInt64(EmployeeId);
                             long TourPlanId = Convert.ToInt64(dt.Rows[0]["TourPlanId"]);
+                            foreach (DataRow drCheck in dtTourPlanDetail.Rows)
+                            {
+                                Convert.ToInt64(drCheck["BusinessPartnerId"]);
+                                Convert.ToInt32(drCheck["IsApproved"]);
+                            }
                             object responseData = SqlHelper.ExecuteScalar(connString, "TourPlan_Detail_Delete_By_TourPlanId", TourPlanId);
                             if (TourPlanId > 0)
                             {
