@@ -129,6 +129,14 @@ namespace SynoLia
                                     }
                                 }
                             }
+                            if (string.IsNullOrEmpty(returnData))
+                            {
+                                dic = new Dictionary<string, object>();
+                                dic.Add("Status", "success");
+                                dic.Add("StatusMsg", "success");
+                                dicc.Add(dic);
+                                returnData = js.Serialize(dicc);
+                            }
                         }
                         else
                         {
