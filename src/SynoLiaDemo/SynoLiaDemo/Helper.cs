@@ -74,6 +74,7 @@ namespace SynoLia
             catch (Exception e)
             {
                 Console.WriteLine("Exception caught in CreateCopyMessage(): {0}", e.ToString());
+                throw;
             }
         }
 
