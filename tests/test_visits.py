@@ -175,6 +175,18 @@ def test_team_statistics_show_an_approved_leave_starting_today():
     assert on_leave == [("11003", "L", "0"), ("11005", "L", "0"), ("11005", "L", "0"), ("11002", "L", "0"), ("11003", "L", "0")]
 
 
+def test_team_statistics_take_a_holiday_of_the_team_members_state():
+    sql("UPDATE EmployeeMaster SET StateId = 11002 WHERE EmployeeId IN (11003, 11005);"
+        "REPLACE INTO HolidayMaster (HolidayId, HolidayName, HolidayDate, StateId) VALUES (11002, 'Team Day', CURDATE(), 11002)")
+    answers = [ok(call(operation, signed_in(employee, **fields)))["responseData"] for operation, employee, fields in (
+        ("Get_1_Days_TourVisit_Statistics_By_ZM_4_RM", ZM, {}), ("Get_1_Days_TourVisit_Statistics_By_ZM_4_BM", ZM, {}),
+        ("Get_1_Days_TourVisit_Statistics_By_NSM_4_BM", NSM, {}), ("Get_1_Days_TourVisit_Statistics_By_NSM_4_ZM_Wise_RM", NSM, {"ZMEmployeeId": "11002"}))]
+    sql("UPDATE EmployeeMaster SET StateId = 11001 WHERE EmployeeId IN (11003, 11005); DELETE FROM HolidayMaster WHERE HolidayId = 11002")
+    holiday = workday(TODAY) or "H"
+    assert [(r["EmployeeId"], r["Attendance"]) for rows in answers for r in rows if r["EmployeeId"] != str(BM)] == [
+        ("11003", holiday), ("11005", holiday), ("11005", holiday), ("11003", holiday)]
+
+
 def test_zm_sees_the_month_of_a_bm_with_sundays_off():
     answer = ok(call("Get_Monthwise_TourVisit_Statistics_By_ZM", signed_in(ZM, Month="1", Year="2031",
                                                                      EmployeeList=[{"EmployeeId": "11005"}])))["responseData"]

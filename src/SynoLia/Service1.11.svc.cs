@@ -85,7 +85,7 @@ namespace SynoLia
                                     DataSet dsEmpLeave = SqlHelper.ExecuteDataset(connString, "EmployeeLeave_Details_Get_By_EmployeeId", Convert.ToInt64(dr["EmployeeId"].ToString()));
                                     DataRow[] rows = dsEmpLeave.Tables[0].Select("StartDate='" + sdate + "'");
 
-                                    object result = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(EmployeeId), sDay, sMonth, dr["iYear"].ToString());
+                                    object result = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(dr["EmployeeId"].ToString()), sDay, sMonth, dr["iYear"].ToString());
                                     if (result != DBNull.Value && Convert.ToInt32(result) > 0)
                                     {
                                         DateTime myDate = new DateTime(Convert.ToInt32(dr["iYear"].ToString()), Convert.ToInt32(dr["iMonth"].ToString()), Convert.ToInt32(dr["iDay"].ToString()));

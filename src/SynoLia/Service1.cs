@@ -77,7 +77,7 @@ namespace SynoLia
                                     dsLeaveDetails.Tables[0].Select("StartDate='" + strFormattedDate + "'");
 
                                     // Date Wise State
-                                    Object objTotalHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(strEmployeeId), strDay, strMonth, dr["iYear"].ToString());
+                                    Object objTotalHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(dr["EmployeeId"].ToString()), strDay, strMonth, dr["iYear"].ToString());
                                     if (objTotalHoliday != DBNull.Value && Convert.ToInt32(objTotalHoliday) > 0)
                                     {
                                         DateTime dt = new DateTime(   Convert.ToInt32(dr["iYear"].ToString()), 
@@ -249,7 +249,7 @@ namespace SynoLia
                                     DataRow[] dsSelectedLeaveRows =   dsLeaveDetails.Tables[0].Select("StartDate='" + strFormattedDate + "'");
 
                                     // Date Wise State
-                                    Object objTotalHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(strEmployeeId), strDay, strMonth, dr["iYear"].ToString());
+                                    Object objTotalHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(dr["EmployeeId"].ToString()), strDay, strMonth, dr["iYear"].ToString());
                                     if (objTotalHoliday != DBNull.Value && Convert.ToInt32(objTotalHoliday) > 0)
                                     {
                                         DateTime dt = new DateTime(Convert.ToInt32(dr["iYear"].ToString()),

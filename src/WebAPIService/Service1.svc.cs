@@ -519,7 +519,7 @@ namespace SynoLia
                                                     object chkEmployeeLeave = SqlHelper.ExecuteScalar(connString, "EmployeeLeave_Details_Get_By_EmployeeId_V1", new object[] { Convert.ToInt64(EMPID), sTourDate });
                                                     bool haveLeave = (chkEmployeeLeave != DBNull.Value && Convert.ToInt16(chkEmployeeLeave) != 0);
                                                     //Checking employee have holiday on that date
-                                                    object haveHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", new object[] { Convert.ToInt64(sEmpId), tmpMonth, tmpMth, dr2["iYear"].ToString() });
+                                                    object haveHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", new object[] { Convert.ToInt64(EMPID), tmpMonth, tmpMth, dr2["iYear"].ToString() });
                                                     if ((haveHoliday != DBNull.Value && Convert.ToInt32(haveHoliday) > 0))
                                                     {
                                                         DateTime d = new DateTime(Convert.ToInt32(dr2["iYear"].ToString()), Convert.ToInt32(tmpMth), Convert.ToInt32(tmpMonth));

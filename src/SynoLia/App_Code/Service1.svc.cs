@@ -461,7 +461,7 @@ namespace SynoLia
                                     Object OBJisLeave = SqlHelper.ExecuteScalar(connString, "EmployeeLeave_Details_Get_By_EmployeeId_V1", Convert.ToInt64(drEMP["EmployeeId"]), date);
                                     bool isLeave = OBJisLeave == System.DBNull.Value ? false : Convert.ToInt16(OBJisLeave) == 0 ? false : true;
 
-                                    Object OBJisHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(EmployeeID), DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year);
+                                    Object OBJisHoliday = SqlHelper.ExecuteScalar(connString, "Get_Holiday_Details_StateWise_By_EmployeeID_Date_Wise", Convert.ToInt64(drEMP["EmployeeId"]), DateTime.Today.Day, DateTime.Today.Month, DateTime.Today.Year);
                                     if (OBJisHoliday == System.DBNull.Value ? false : Convert.ToInt32(OBJisHoliday) > 0)
                                     {
                                         DateTime date1 = new DateTime(Convert.ToInt32(drEMP["iYear"].ToString()), Convert.ToInt32(drEMP["iMonth"].ToString()), Convert.ToInt32(drEMP["iDay"].ToString() ));
