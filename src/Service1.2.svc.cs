@@ -79,7 +79,7 @@ namespace SynoLia
                                 arrrecords.Add("Status", "success");
                                 arr.Add(arrrecords);
                                 result = oSerializer.Serialize(arr);
-                                result = result.Replace("\\", "");
+                                result = result.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -190,7 +190,7 @@ namespace SynoLia
                                 arrrecords.Add("Status", "success");
                                 arr.Add(arrrecords);
                                 result = oSerializer.Serialize(arr);
-                                result = result.Replace("\\", "");
+                                result = result.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -341,7 +341,7 @@ namespace SynoLia
                             arrrecords.Add("Status", "success");
                             arr.Add(arrrecords);
                             result = oSerializer.Serialize(arr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
 
                             #endregion
                         }
@@ -527,7 +527,7 @@ namespace SynoLia
                                 arrrecords.Add("Status", "success");
                                 arr.Add(arrrecords);
                                 result = oSerializer.Serialize(arr);
-                                result = result.Replace("\\", "");
+                                result = result.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -630,7 +630,7 @@ namespace SynoLia
                                 arrrecords.Add("Status", "success");
                                 arr.Add(arrrecords);
                                 result = oSerializer.Serialize(arr);
-                                result = result.Replace("\\", "");
+                                result = result.Replace("\\u0026", "&");
                             }
                             else
                             {

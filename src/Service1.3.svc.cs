@@ -87,7 +87,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -194,7 +194,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -292,7 +292,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -393,7 +393,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -503,7 +503,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -611,7 +611,7 @@ namespace SynoLia
                             filteredItem1.Add("Status", "success");
                             filterArr.Add(filteredItem1);
                             result = js.Serialize(filterArr);
-                            result = result.Replace("\\", "");
+                            result = result.Replace("\\u0026", "&");
                         }
                         else
                         {

@@ -309,7 +309,7 @@ namespace SynoLia
 
                                 Status1.Add(DataRes);
                                 result = objJss.Serialize(Status1);
-                                result = result.Replace(@"\", string.Empty).Replace("u003c", "<").Replace("u003e", ">");
+                                result = result.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                             else
                             {
@@ -416,7 +416,7 @@ namespace SynoLia
 
                                         Status1.Add(DataRes);
                                         result = objJss.Serialize(Status1);
-                                        result = result.Replace(@"\", string.Empty).Replace("u003c", "<").Replace("u003e", ">");
+                                        result = result.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                     }
                                     else
                                     {
@@ -426,7 +426,7 @@ namespace SynoLia
 
                                         Status1.Add(DataRes);
                                         result = objJss.Serialize(Status1);
-                                        result = result.Replace(@"\", string.Empty).Replace("u003c", "<").Replace("u003e", ">");
+                                        result = result.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                     }
                                 }
                                 else
@@ -546,7 +546,7 @@ namespace SynoLia
 
                                         Status1.Add(DataRes);
                                         result = objJss.Serialize(Status1);
-                                        result = result.Replace(@"\", string.Empty).Replace("u003c", "<").Replace("u003e", ">");
+                                        result = result.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                     }
                                     else
                                     {
@@ -556,7 +556,7 @@ namespace SynoLia
 
                                         Status1.Add(DataRes);
                                         result = objJss.Serialize(Status1);
-                                        result = result.Replace(@"\", string.Empty).Replace("u003c", "<").Replace("u003e", ">");
+                                        result = result.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                     }
                                 }
                                 else

@@ -146,7 +146,7 @@ namespace SynoLia
                                     objResponse.Add("Status", "success");
                                     objErrorResponse.Add(objResponse);
                                     resp = json_serializer.Serialize(objErrorResponse);
-                                    resp = resp.Replace("\\", "");
+                                    resp = resp.Replace("\\u0026", "&");
                                 }
                             else
                             {
@@ -271,7 +271,7 @@ namespace SynoLia
                                         objResponse.Add("Status", "success");
                                         objErrorResponse.Add(objResponse);
                                         resp = json_serializer.Serialize(objErrorResponse);
-                                        resp = resp.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                        resp = resp.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                     }
                                     else
                                     {
@@ -280,7 +280,7 @@ namespace SynoLia
                                         objResponse.Add("StatusMsg", "No Recored Found.");
                                         objErrorResponse.Add(objResponse);
                                         resp = json_serializer.Serialize(objErrorResponse);
-                                        resp = resp.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">"); ;
+                                        resp = resp.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">"); ;
                                     }
                                 }
                             else
@@ -657,7 +657,7 @@ namespace SynoLia
                                     objResponse.Add("Status", "success");
                                     objErrorResponse.Add(objResponse);
                                     resp = json_serializer.Serialize(objErrorResponse);
-                                    resp = resp.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    resp = resp.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -666,7 +666,7 @@ namespace SynoLia
                                     objResponse.Add("StatusMsg", "No Recored Found.");
                                     objErrorResponse.Add(objResponse);
                                     resp = json_serializer.Serialize(objErrorResponse);
-                                    resp = resp.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    resp = resp.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                         }
                         else

@@ -214,7 +214,7 @@ namespace SynoLia
                                 Maindictionary.Add("Status", "success");
                                 Statusrow.Add(Maindictionary);
                                 returnValue = sr.Serialize(Statusrow);
-                                returnValue = returnValue.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                returnValue = returnValue.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                             {
@@ -225,7 +225,7 @@ namespace SynoLia
                                 Statusrow.Add(Maindictionary);
 
                                 returnValue = sr.Serialize(Statusrow);
-                                returnValue = returnValue.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                returnValue = returnValue.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else
@@ -498,7 +498,7 @@ namespace SynoLia
                                 Maindictionary.Add("Status", "success");
                                 Statusrow.Add(Maindictionary);
                                 returnValue = sr.Serialize(Statusrow);
-                                returnValue = returnValue.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                returnValue = returnValue.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                             {
@@ -509,7 +509,7 @@ namespace SynoLia
                                 Statusrow.Add(Maindictionary);
 
                                 returnValue = sr.Serialize(Statusrow);
-                                returnValue = returnValue.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                returnValue = returnValue.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else

@@ -214,7 +214,7 @@ namespace SynoLia
                                 
                                 m_row_main.Add(mainrow);
                                 replyString = js.Serialize(m_row_main);
-                                replyString = replyString.Replace("\\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                replyString = replyString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                             {
@@ -223,7 +223,7 @@ namespace SynoLia
                                 mainrow.Add("StatusMsg", "No Recored Found.");
                                 m_row_main.Add(mainrow);
                                 replyString = js.Serialize(m_row_main);
-                                replyString = replyString.Replace("\\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                replyString = replyString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else { throw new Exception("Invalid SessionId or SessionId is not valid."); }
@@ -368,7 +368,7 @@ namespace SynoLia
 
                                 m_rowMain.Add(mainrow);
                                 replyString = js.Serialize(m_rowMain);
-                                replyString = replyString.Replace("\\", "");
+                                replyString = replyString.Replace("\\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
                         }
@@ -553,7 +553,7 @@ namespace SynoLia
                             row.Add("Status", "success");
                             m_row_main.Add(row);
                             replyString = js.Serialize(m_row_main);
-                            replyString = replyString.Replace("\\", "");
+                            replyString = replyString.Replace("\\u0026", "&");
                         }
                         else { throw new Exception("Invalid SessionId or SessionId is not valid."); }
                     }

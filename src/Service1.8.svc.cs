@@ -79,7 +79,7 @@ namespace SynoLia
 
                             jsonString = serializer.Serialize(responseJsonObj);
 
-                            jsonString = jsonString.Replace("\\", "");
+                            jsonString = jsonString.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -383,7 +383,7 @@ namespace SynoLia
 
                                 jsonString = serializer.Serialize(responseJsonObj);
 
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -485,7 +485,7 @@ namespace SynoLia
 
                                 jsonString = serializer.Serialize(responseJsonObj);
 
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {

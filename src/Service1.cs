@@ -85,7 +85,7 @@ namespace SynoLia
 								finalresult.Add("Status", "success");
 								response.Add(finalresult);
 								responseData = js.Serialize(response);
-								responseData = responseData.Replace(@"\", ""); //To remove \ slash
+								responseData = responseData.Replace(@"\u0026", "&");
 							}
 							else
 							{
@@ -247,7 +247,7 @@ namespace SynoLia
 								finalresult.Add("Status", "success");
 								response.Add(finalresult);
 								responseData = js.Serialize(response);
-								responseData = responseData.Replace(@"\", ""); //To remove \ slash
+								responseData = responseData.Replace(@"\u0026", "&");
 							}
 							else
 							{
@@ -368,7 +368,7 @@ namespace SynoLia
 								finalresult.Add("Status", "success");
 								response.Add(finalresult);
 								responseData = js.Serialize(response);
-								responseData = responseData.Replace(@"\", ""); //To remove \ slash
+								responseData = responseData.Replace(@"\u0026", "&");
 							}
 							else
 							{
@@ -456,7 +456,7 @@ namespace SynoLia
 							finalresult.Add("StatusMsg", "Tour Plan successfully deleted.");
 							response.Add(finalresult);
 							responseData = js.Serialize(response);
-							responseData = responseData.Replace(@"\", ""); //To remove \ slash
+							responseData = responseData.Replace(@"\u0026", "&");
 						}
 						else
 						{
@@ -564,7 +564,7 @@ namespace SynoLia
 								finalresult.Add("Status", "success");
 								response.Add(finalresult);
 								responseData = js.Serialize(response);
-								responseData = responseData.Replace(@"\", ""); //To remove \ slash
+								responseData = responseData.Replace(@"\u0026", "&");
 							}
 							else
 							{

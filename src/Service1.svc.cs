@@ -142,7 +142,7 @@ namespace SynoLia
                             //***********Convert complete all response row and make JSON object parent to string array element
                             retStatus = js.Serialize(parentRow);
                             //******************* Replace HTML content ************
-                            retStatus = retStatus.Replace("\\", "");
+                            retStatus = retStatus.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -509,7 +509,7 @@ namespace SynoLia
                                 //***********Convert complete all response row and make JSON object parent to string array element
                                 retStatus = js.Serialize(parentRow);
                                 //******************* Replace HTML content ************
-                                retStatus = retStatus.Replace("\\", "");
+                                retStatus = retStatus.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -620,7 +620,7 @@ namespace SynoLia
                                 //***********Convert complete all response row and make JSON object parent to string array element
                                 retStatus = js.Serialize(parentRow);
                                 //******************* Replace HTML content ************
-                                retStatus = retStatus.Replace("\\", "");
+                                retStatus = retStatus.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -736,7 +736,7 @@ namespace SynoLia
                                 //***********Convert complete all response row and make JSON object parent to string array element
                                 retStatus = js.Serialize(parentRow);
                                 //******************* Replace HTML content ************
-                                retStatus = retStatus.Replace("\\", "");
+                                retStatus = retStatus.Replace("\\u0026", "&");
                             }
                             else
                             {

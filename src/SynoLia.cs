@@ -87,7 +87,7 @@ namespace SynoLia
                                 finalResponse.Add("Status", "success");
                                 final.Add(finalResponse);
                                 response = serializer.Serialize(final);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -187,7 +187,7 @@ namespace SynoLia
                             finalResponse.Add("StatusMsg", "Business Partner deleted request send to admin");
                             final.Add(finalResponse);
                             response = serializer.Serialize(final);
-                            response = response.Replace(@"\", "");
+                            response = response.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -280,7 +280,7 @@ namespace SynoLia
                             finalResponse.Add("StatusMsg", autocustomerCode);
                             final.Add(finalResponse);
                             response = serializer.Serialize(final);
-                            response = response.Replace(@"\", "");
+                            response = response.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -396,7 +396,7 @@ namespace SynoLia
                                 finalResponse.Add("Status", "success");
                                 final.Add(finalResponse);
                                 response = serializer.Serialize(final);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -657,7 +657,7 @@ namespace SynoLia
                                 finalResponse.Add("Status", "success");
                                 final.Add(finalResponse);
                                 response = serializer.Serialize(final);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -705,7 +705,7 @@ namespace SynoLia
                                     finalResponse.Add("Status", "success");
                                     final.Add(finalResponse);
                                     response = serializer.Serialize(final);
-                                    response = response.Replace(@"\", "");
+                                    response = response.Replace(@"\u0026", "&");
                                 }
                             }
                         }

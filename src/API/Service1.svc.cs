@@ -598,7 +598,7 @@ namespace SynoLia
                                 valueRow.Add(childRow);
 
                                 sContentJsonString = jsonSerializer.Serialize(valueRow);
-                                sContentJsonString = sContentJsonString.Replace(@"\", "");
+                                sContentJsonString = sContentJsonString.Replace(@"\u0026", "&");
 
                             }
                             else
@@ -706,7 +706,7 @@ namespace SynoLia
                                 valueRow.Add(childRow);
 
                                 sContentJsonString = jsonSerializer.Serialize(valueRow);
-                                sContentJsonString = sContentJsonString.Replace(@"\", "");
+                                sContentJsonString = sContentJsonString.Replace(@"\u0026", "&");
 
                             }
                             else

@@ -81,7 +81,7 @@ namespace SynoLia
 
                                 returnJson.Add(outerJson);
                                 jsonResult = js.Serialize(returnJson);
-                                jsonResult = jsonResult.Replace("\\", ""); // for remove unwanted \
+                                jsonResult = jsonResult.Replace("\\u0026", "&");
                             }
                             else
                             {

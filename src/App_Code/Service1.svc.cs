@@ -113,7 +113,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 rows1.Add(row1);
                                 result = js.Serialize(rows1);
-                                result = result.Replace(@"\", "");
+                                result = result.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -243,7 +243,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 rows.Add(row1);
                                 result = js.Serialize(rows);
-                                result = result.Replace(@"\", "");
+                                result = result.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -327,7 +327,7 @@ namespace SynoLia
                             row1.Add("StatusMsg", "Tour Plan successfully deleted.");
                             rows1.Add(row1);
                             result = js.Serialize(rows1);
-                            result = result.Replace(@"\", "");
+                            result = result.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -448,7 +448,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 rows1.Add(row1);
                                 result = js.Serialize(rows1);
-                                result = result.Replace(@"\", "");
+                                result = result.Replace(@"\u0026", "&");
                             }
                             else
                             {

@@ -73,7 +73,7 @@ namespace SynoLia
                             r.Add("Status", "success");
                             final_RD.Add(r);
                             jSONString = javaScript.Serialize(final_RD);
-                            jSONString = jSONString.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">"); // Removal the escape character
+                            jSONString = jSONString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                         }
                         else
                         {
@@ -165,7 +165,7 @@ namespace SynoLia
                                 r.Add("Status", "success");
                                 final_RD.Add(r);
                                 jSONString = javaScript.Serialize(final_RD);
-                                jSONString = jSONString.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">"); // Removal the escape character
+                                jSONString = jSONString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                                 throw new Exception("No Records Found.");
@@ -269,7 +269,7 @@ namespace SynoLia
                             r.Add("Status", "success");
                             final_RD.Add(r);
                             jSONString = javaScript.Serialize(final_RD);
-                            jSONString = jSONString.Replace("\\", ""); // Removal the escape character
+                            jSONString = jSONString.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -481,7 +481,7 @@ namespace SynoLia
                             r.Add("Status", "success");
                             final_RD.Add(r);
                             jSONString = javaScript.Serialize(final_RD);
-                            jSONString = jSONString.Replace("\\", ""); // Removal the escape character
+                            jSONString = jSONString.Replace("\\u0026", "&");
                         }
                         else
                         {

@@ -229,7 +229,7 @@ namespace SynoLia
 
 
                             responseData = jSearializer.Serialize(row_parent);
-                            responseData = responseData.Replace("\\", "");
+                            responseData = responseData.Replace("\\u0026", "&");
 
                         }
                         else
@@ -341,7 +341,7 @@ namespace SynoLia
 
 
                             responseData = jSearializer.Serialize(row_parent);
-                            responseData = responseData.Replace("\\", "");
+                            responseData = responseData.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -452,7 +452,7 @@ namespace SynoLia
 
 
                             responseData = jSearializer.Serialize(row_parent);
-                            responseData = responseData.Replace("\\", "");
+                            responseData = responseData.Replace("\\u0026", "&");
 
                         }
                         else
@@ -649,7 +649,7 @@ namespace SynoLia
 
 
                                 responseData = jSearializer.Serialize(row_parent);
-                                responseData = responseData.Replace("\\", "");
+                                responseData = responseData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -774,7 +774,7 @@ namespace SynoLia
 
 
                                     responseData = jSearializer.Serialize(row_parent);
-                                    responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -783,7 +783,7 @@ namespace SynoLia
                                     row2.Add("StatusMsg", "No Recored Found.");
                                     row_parent.Add(row2);
                                     responseData = jSearializer.Serialize(row_parent);
-                                    responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                             }
                             else

@@ -127,7 +127,7 @@ namespace SynoLia
                                 TOuterResponse2.Add("Status", "success");
                                 TOuterResponse.Add(TOuterResponse2);
                                 jsonString = serializer.Serialize(TOuterResponse);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -261,7 +261,7 @@ namespace SynoLia
                                 TOuterResponse2.Add("Status", "success");
                                 TOuterResponse.Add(TOuterResponse2);
                                 jsonString = serializer.Serialize(TOuterResponse);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -437,7 +437,7 @@ namespace SynoLia
                                 TOuterResponse2.Add("AllMeetingFinished", toCheckAllMeetingFinished == DBNull.Value ? "0" : Convert.ToString(toCheckAllMeetingFinished));
                                 TOuterResponse.Add(TOuterResponse2);
                                 jsonString = serializer.Serialize(TOuterResponse);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {

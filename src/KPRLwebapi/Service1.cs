@@ -133,7 +133,7 @@ namespace SynoLia
 
                                             rowsData.Add(dict);
                                             jsonString = serializer.Serialize(rowsData);
-                                            jsonString = jsonString.Replace("\\", "");
+                                            jsonString = jsonString.Replace("\\u0026", "&");
                                         }
                                         else
                                         {
@@ -304,7 +304,7 @@ namespace SynoLia
 
                                         rowsData.Add(dict);
                                         jsonString = serializer.Serialize(rowsData);
-                                        jsonString = jsonString.Replace("\\", "");
+                                        jsonString = jsonString.Replace("\\u0026", "&");
                                     }
                                     else if (strMonth == 0 && strYear > 0)
                                     {
@@ -334,7 +334,7 @@ namespace SynoLia
 
                                         rowsData.Add(dict);
                                         jsonString = serializer.Serialize(rowsData);
-                                        jsonString = jsonString.Replace("\\", "");
+                                        jsonString = jsonString.Replace("\\u0026", "&");
                                     }
                                     else
                                     {
@@ -537,7 +537,7 @@ namespace SynoLia
 
                                 rowsData.Add(dict);
                                 jsonString = serializer.Serialize(rowsData);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -731,7 +731,7 @@ namespace SynoLia
 
                                 rowsData.Add(dict);
                                 jsonString = serializer.Serialize(rowsData);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {

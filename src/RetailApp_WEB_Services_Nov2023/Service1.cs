@@ -292,7 +292,7 @@ namespace SynoLia
                             JSONRow1.Add("Status", "success");
                             JSONRows1.Add(JSONRow1);
                             returnJson = jSearializer.Serialize(JSONRows1);
-                            returnJson = returnJson.Replace("\\", "").Replace("?", "↔");
+                            returnJson = returnJson.Replace("\\u0026", "&").Replace("?", "↔");
                         }
                         else
                         {
@@ -423,7 +423,7 @@ namespace SynoLia
                             JSONRow1.Add("Status", "success");
                             JSONRows1.Add(JSONRow1);
                             returnJson = jSearializer.Serialize(JSONRows1);
-                            returnJson = returnJson.Replace("\\", "").Replace("?", "↔");
+                            returnJson = returnJson.Replace("\\u0026", "&").Replace("?", "↔");
                         }
                         else
                         {
@@ -561,7 +561,7 @@ namespace SynoLia
                                 JSONRowOut.Add("StatusMsg", "Standard Fare Chart Submitted.");
                                 JSONRowsOut.Add(JSONRowOut);
                                 returnJson = jSearializer.Serialize(JSONRowsOut);
-                                returnJson = returnJson.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                returnJson = returnJson.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else

@@ -158,7 +158,7 @@ namespace SynoLia
                                     tableResponse.Add("Status", "success");
                                     TableList123.Add(tableResponse);
                                     responseData = serializer.Serialize(TableList123);
-                                    responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -167,7 +167,7 @@ namespace SynoLia
                                     tableResponse.Add("StatusMsg", "No Recored Found.");
                                     TableList123.Add(tableResponse);
                                     responseData = serializer.Serialize(TableList123);
-                                    responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                             }
                             else
@@ -380,7 +380,7 @@ namespace SynoLia
                                 tableResponse.Add("Status", "success");
                                 TableList123.Add(tableResponse);
                                 responseData = serializer.Serialize(TableList123);
-                                responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                             {
@@ -389,7 +389,7 @@ namespace SynoLia
                                 tableResponse.Add("StatusMsg", "No Recored Found.");
                                 TableList123.Add(tableResponse);
                                 responseData = serializer.Serialize(TableList123);
-                                responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else
@@ -688,7 +688,7 @@ namespace SynoLia
                                 tableResponse.Add("Status", "success");
                                 TableList123.Add(tableResponse);
                                 responseData = serializer.Serialize(TableList123);
-                                responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                             else
                             {
@@ -697,7 +697,7 @@ namespace SynoLia
                                 tableResponse.Add("StatusMsg", "No Recored Found.");
                                 TableList123.Add(tableResponse);
                                 responseData = serializer.Serialize(TableList123);
-                                responseData = responseData.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                responseData = responseData.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                             }
                         }
                         else

@@ -157,7 +157,7 @@ namespace SynoLia
                                     OuterResponse.Add(OuterRetVal);
 
                                     retData = serializer.Serialize(OuterResponse);
-                                    retData = retData.Replace(@"\", "").Replace(@"u003c", @"<").Replace(@"u003e", @">");
+                                    retData = retData.Replace(@"\u0026", "&").Replace(@"\u003c", @"<").Replace(@"\u003e", @">");
                                 }
                                 else
                                 {
@@ -167,7 +167,7 @@ namespace SynoLia
                                     OuterResponse.Add(OuterRetVal);
 
                                     retData = serializer.Serialize(OuterResponse);
-                                    retData = retData.Replace(@"\", "").Replace(@"u003c", @"<").Replace(@"u003e", @">");
+                                    retData = retData.Replace(@"\u0026", "&").Replace(@"\u003c", @"<").Replace(@"\u003e", @">");
                                 }
                             }
                             else
@@ -293,7 +293,7 @@ namespace SynoLia
                                 OuterResponse.Add(OuterRetVal);
 
                                 retData = serializer.Serialize(OuterResponse);
-                                retData = retData.Replace(@"\", "");
+                                retData = retData.Replace(@"\u0026", "&");
                             }
                             else
                             {

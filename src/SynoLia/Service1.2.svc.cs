@@ -82,7 +82,7 @@ namespace SynoLia
                                 statusMsg2.Add("Status", "success");
                                 arr1.Add(statusMsg2);
                                 responseData = js.Serialize(arr1);
-                                responseData = responseData.Replace("\\", "");
+                                responseData = responseData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -241,7 +241,7 @@ namespace SynoLia
                                 statusMsg2.Add("StatusMsg", "Select below available scratch cards.");
                                 arr1.Add(statusMsg2);
                                 responseData = js.Serialize(arr1);
-                                responseData = responseData.Replace("\\", "");
+                                responseData = responseData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -354,7 +354,7 @@ namespace SynoLia
                                 arr1.Add(dictionary);
 
                                 responseData = js.Serialize(arr1);
-                                responseData = responseData.Replace("\\", "");
+                                responseData = responseData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -636,7 +636,7 @@ namespace SynoLia
                                 statusMsg2.Add("StatusMsg", "Select below available scratch cards.");
                                 arr1.Add(statusMsg2);
                                 responseData = js.Serialize(arr1);
-                                responseData = responseData.Replace("\\", "");
+                                responseData = responseData.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -123,7 +123,7 @@ namespace SynoLia
                                                         rootdic.Add("StatusMsg", "Select below available scratch cards.");
                                                         SchemeData.Add(rootdic);
                                                         rVal = ser.Serialize(SchemeData);
-                                                        rVal = rVal.Replace("\\", "");
+                                                        rVal = rVal.Replace("\\u0026", "&");
                                                     }
                                                     else { throw new Exception("No Records Found."); }
                                                     Amount -= Convert.ToInt32(dtScheme.Rows[i][0]);
@@ -247,7 +247,7 @@ namespace SynoLia
                                     rootdic.Add("StatusMsg", "success");
                                     rootData.Add(rootdic);
                                     rVal = ser.Serialize(rootData);
-                                    rVal = rVal.Replace("\\", "");
+                                    rVal = rVal.Replace("\\u0026", "&");
                                 }
                                 else { throw new Exception("No Records Found."); }
                             }
@@ -322,7 +322,7 @@ namespace SynoLia
                                 rootdic.Add("Status", "success");
                                 rootData.Add(rootdic);
                                 rVal = ser.Serialize(rootData);
-                                rVal = rVal.Replace("\\", "");
+                                rVal = rVal.Replace("\\u0026", "&");
                             } //Dataset>0
                             else { throw new Exception("No Records Found."); }
                         }  //session id check
@@ -545,7 +545,7 @@ namespace SynoLia
                                 rootdic.Add("StatusMsg", "success");
                                 rootData.Add(rootdic);
                                 rVal = ser.Serialize(rootData);
-                                rVal = rVal.Replace("\\", "");
+                                rVal = rVal.Replace("\\u0026", "&");
                             } //Dataset>0
                             else { throw new Exception("No Records Found."); }
                         }  //session id check

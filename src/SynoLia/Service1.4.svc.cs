@@ -82,7 +82,7 @@ namespace SynoLia
                                 row.Add("StatusMsg", "success");
                                 returnResults.Add(row);
                                 returnValue = ser.Serialize(returnResults);
-                                returnValue = returnValue.Replace("\\", "");
+                                returnValue = returnValue.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -172,7 +172,7 @@ namespace SynoLia
                                 row.Add("StatusMsg", "success");
                                 returnResults.Add(row);
                                 returnValue = ser.Serialize(returnResults);
-                                returnValue = returnValue.Replace("\\", "");
+                                returnValue = returnValue.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -257,7 +257,7 @@ namespace SynoLia
                                 row.Add("Status", "success");
                                 returnResults.Add(row);
                                 returnValue = ser.Serialize(returnResults);
-                                returnValue = returnValue.Replace("\\", "");
+                                returnValue = returnValue.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -350,7 +350,7 @@ namespace SynoLia
                             row.Add("Status", "success");
                             returnResults.Add(row);
                             returnValue = ser.Serialize(returnResults);
-                            returnValue = returnValue.Replace("\\", "");
+                            returnValue = returnValue.Replace("\\u0026", "&");
                         }
                         else
                             throw new Exception("Invalid SessionId or SessionId is not valid.");

@@ -460,7 +460,7 @@ namespace SynoLia
                                 result.Add("Status", "success");
                                 responseDataArray.Add(result);
                                 json = serializer.Serialize(responseDataArray);
-                                json = json.ToString().Replace(@"\", "");
+                                json = json.ToString().Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -550,7 +550,7 @@ namespace SynoLia
                             result.Add("StatusMsg", "Tour Plan successfully deleted.");
                             responseArray.Add(result);
                             json = serializer.Serialize(responseArray);
-                            json = json.ToString().Replace(@"\", "");
+                            json = json.ToString().Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -678,7 +678,7 @@ namespace SynoLia
                                 result.Add("Status", "success");
                                 responseDataArray_Details.Add(result);
                                 json = serializer.Serialize(responseDataArray_Details);
-                                json = json.ToString().Replace(@"\", "");
+                                json = json.ToString().Replace(@"\u0026", "&");
                             }
                             else
                             {

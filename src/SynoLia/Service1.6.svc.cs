@@ -321,7 +321,7 @@ namespace SynoLia
 
                                     routerrows.Add(routerrowsinnner);
                                     jsonStr = js.Serialize(routerrows);
-                                    jsonStr = jsonStr.Replace(@"\", string.Empty);
+                                    jsonStr = jsonStr.Replace(@"\u0026", "&");
                                 }
                                 else
                                 {
@@ -434,7 +434,7 @@ namespace SynoLia
 
                                     routerrows.Add(routerrowsinnner);
                                     jsonStr = js.Serialize(routerrows);
-                                    jsonStr = jsonStr.Replace(@"\", string.Empty);
+                                    jsonStr = jsonStr.Replace(@"\u0026", "&");
                                 }
                                 else
                                 {
@@ -544,7 +544,7 @@ namespace SynoLia
 
                                     routerrows.Add(routerrowsinnner);
                                     jsonStr = js.Serialize(routerrows);
-                                    jsonStr = jsonStr.Replace(@"\", string.Empty);
+                                    jsonStr = jsonStr.Replace(@"\u0026", "&");
                                 }
                                 else
                                 {
@@ -657,7 +657,7 @@ namespace SynoLia
 
                                     routerrows.Add(routerrowsinnner);
                                     jsonStr = js.Serialize(routerrows);
-                                    jsonStr = jsonStr.Replace(@"\", string.Empty);
+                                    jsonStr = jsonStr.Replace(@"\u0026", "&");
                                 }
                                 else
                                 {

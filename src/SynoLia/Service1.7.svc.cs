@@ -127,7 +127,7 @@ namespace SynoLia
                                 jListmain.Add("Status", "success");
                                 jLstmain.Add(jListmain);
                                 jSonData = jSerializer.Serialize(jLstmain);
-                                jSonData = jSonData.Replace("\\", "");
+                                jSonData = jSonData.Replace("\\u0026", "&");
                             }
                             else
                                 throw new Exception("No Records Found.");
@@ -403,7 +403,7 @@ namespace SynoLia
                                 }
                                 jLstmain.Add(jListmain);
                                 jSonData = jSerializer.Serialize(jLstmain);
-                                jSonData = jSonData.Replace("\\", "");
+                                jSonData = jSonData.Replace("\\u0026", "&");
                             }
                             else
                                 throw new Exception("No Records Found.");
@@ -550,7 +550,7 @@ namespace SynoLia
                                 }
 
                                 jSonData = jSerializer.Serialize(jLstmain);
-                                jSonData = jSonData.Replace("\\", "");
+                                jSonData = jSonData.Replace("\\u0026", "&");
                             }
                             else
                                 throw new Exception("No Records Found.");

@@ -148,7 +148,7 @@ namespace SynoLia
                                 respData.Add("IsGpsEnable", Employee_IsGPS_Enabled(Convert.ToInt64(BMEmployeeId), connString));
                                 responseData.Add(respData);
                                 jsonString = serializer.Serialize(responseData);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -294,7 +294,7 @@ namespace SynoLia
 
                                 responseData.Add(respData);
                                 jsonString = serializer.Serialize(responseData);
-                                jsonString = jsonString.Replace("\\", "");
+                                jsonString = jsonString.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -94,7 +94,7 @@ namespace SynoLia
                                 getSaveResponseData.Add(_result);
 
                                 response = jsSerializer.Serialize(getSaveResponseData);
-                                response = response.Replace(@"\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                response = response.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                             else
                             {
@@ -360,7 +360,7 @@ namespace SynoLia
                                     throw new Exception("No Record Found.");
                                 }
                                 response = jsSerializer.Serialize(getSaveResponseData);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -466,7 +466,7 @@ namespace SynoLia
                                 getSaveResponseData.Add(_result);
 
                                 response = jsSerializer.Serialize(getSaveResponseData);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -572,7 +572,7 @@ namespace SynoLia
                                 getSaveResponseData.Add(_result);
 
                                 response = jsSerializer.Serialize(getSaveResponseData);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
                             }
                             else
                             {

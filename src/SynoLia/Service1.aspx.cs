@@ -261,7 +261,7 @@ namespace SynoLia
                                 dictResponseData1.Add("Status", "success");
                                 lstReturnFinal.Add(dictResponseData1);
                                 returnParameterResponse = objJSS.Serialize(lstReturnFinal);
-                                returnParameterResponse = returnParameterResponse.Replace("\\", "");
+                                returnParameterResponse = returnParameterResponse.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -369,7 +369,7 @@ namespace SynoLia
                                 dictResponseData1.Add("Status", "success");
                                 lstReturnFinal.Add(dictResponseData1);
                                 returnParameterResponse = objJSS.Serialize(lstReturnFinal);
-                                returnParameterResponse = returnParameterResponse.Replace("\\", "");
+                                returnParameterResponse = returnParameterResponse.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -485,7 +485,7 @@ namespace SynoLia
                                 dictResponseData1.Add("Status", "success");
                                 lstReturnFinal.Add(dictResponseData1);
                                 returnParameterResponse = objJSS.Serialize(lstReturnFinal);
-                                returnParameterResponse = returnParameterResponse.Replace("\\", "");
+                                returnParameterResponse = returnParameterResponse.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -142,7 +142,7 @@ namespace SynoLia
                                     res.Add("Status", "success");
                                     json.Add(res);
                                     JSONstring = jsonSerializer.Serialize(json);
-                                    JSONstring = JSONstring.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONstring = JSONstring.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -151,7 +151,7 @@ namespace SynoLia
                                     res.Add("StatusMsg", "No Recored Found.");
                                     json.Add(res);
                                     JSONstring = jsonSerializer.Serialize(json);
-                                    JSONstring = JSONstring.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONstring = JSONstring.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                             }
                             else
@@ -319,7 +319,7 @@ namespace SynoLia
                                     res.Add("Status", "success");
                                     json.Add(res);
                                     JSONstring = jsonSerializer.Serialize(json);
-                                    JSONstring = JSONstring.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONstring = JSONstring.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -328,7 +328,7 @@ namespace SynoLia
                                     res.Add("StatusMsg", "No Recored Found.");
                                     json.Add(res);
                                     JSONstring = jsonSerializer.Serialize(json);
-                                    JSONstring = JSONstring.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONstring = JSONstring.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                             }
                             else
@@ -449,7 +449,7 @@ namespace SynoLia
                                 res.Add("TotalRecords", nTotalRows.ToString());
                                 json.Add(res);
                                 JSONstring = jsonSerializer.Serialize(json);
-                                JSONstring = JSONstring.Replace("\\", "");          // to remove unwanted '/' that got added in json string...
+                                JSONstring = JSONstring.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -590,7 +590,7 @@ namespace SynoLia
                                 res.Add("StatusMsg", "success");
                                 json.Add(res);
                                 JSONstring = jsonSerializer.Serialize(json);
-                                JSONstring = JSONstring.Replace("\\", "");          // to remove unwanted '/' that got added in json string...
+                                JSONstring = JSONstring.Replace("\\u0026", "&");
                             }
                             else
                             {

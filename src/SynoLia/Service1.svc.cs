@@ -85,7 +85,7 @@ namespace SynoLia
                                 rows.Add("Status", "success");
                                 returnRows2.Add(rows);
                                 returnJson = serializer.Serialize(returnRows2);
-                                returnJson = returnJson.Replace("\\", "");
+                                returnJson = returnJson.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -313,7 +313,7 @@ namespace SynoLia
                                 rows.Add("PolicyAgreement", agree_policy.ToString());
                                 returnRows2.Add(rows);
                                 returnJson = serializer.Serialize(returnRows2);
-                                returnJson = returnJson.Replace("\\", "");
+                                returnJson = returnJson.Replace("\\u0026", "&");
                             }
                         }
                         else
@@ -570,7 +570,7 @@ namespace SynoLia
                                 rows.Add("Status", "success");
                                 returnRows2.Add(rows);
                                 returnJson = serializer.Serialize(returnRows2);
-                                returnJson = returnJson.Replace("\\", "");
+                                returnJson = returnJson.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -444,7 +444,7 @@ namespace SynoLia
                                 childRowRow.Add("Status", "success");
                                 ParentRow.Add(childRowRow);
                                 JSONString = jsSerializer.Serialize(ParentRow);
-                                JSONString = JSONString.Replace("\\", "");
+                                JSONString = JSONString.Replace("\\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
                         }
@@ -689,7 +689,7 @@ namespace SynoLia
                                 childRowRow.Add("Status", "success");
                                 ParentRow.Add(childRowRow);
                                 JSONString = jsSerializer.Serialize(ParentRow);
-                                JSONString = JSONString.Replace("\\", "");
+                                JSONString = JSONString.Replace("\\u0026", "&");
 
                             }
                             else
@@ -825,7 +825,7 @@ namespace SynoLia
                                     childRowRow.Add("Status", "success");
                                     ParentRow.Add(childRowRow);
                                     JSONString = jsSerializer.Serialize(ParentRow);
-                                    JSONString = JSONString.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONString = JSONString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                                 else
                                 {
@@ -834,7 +834,7 @@ namespace SynoLia
                                     childRowRow.Add("StatusMsg", "No Recored Found.");
                                     ParentRow.Add(childRowRow);
                                     JSONString = jsSerializer.Serialize(ParentRow);
-                                    JSONString = JSONString.Replace("\\", "").Replace("u003c", "<").Replace("u003e", ">");
+                                    JSONString = JSONString.Replace("\\u0026", "&").Replace("\\u003c", "<").Replace("\\u003e", ">");
                                 }
                             }
                             else { throw new Exception("No Records Found."); }

@@ -156,7 +156,7 @@ namespace SynoLia
                                 responseMain_1.Add(response_1);
 
                                 returnData = serializer.Serialize(responseMain_1);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -269,7 +269,7 @@ namespace SynoLia
                                 responseMain_1.Add(response_1);
 
                                 returnData = serializer.Serialize(responseMain_1);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -432,7 +432,7 @@ namespace SynoLia
                                 responseMain_1.Add(response_1);
 
                                 returnData = serializer.Serialize(responseMain_1);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -551,7 +551,7 @@ namespace SynoLia
                             request1.Add(row);
 
                             returnData = serializer.Serialize(request1);
-                            returnData = returnData.Replace(@"\", "");
+                            returnData = returnData.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -673,7 +673,7 @@ namespace SynoLia
                                 responseMain_1.Add(response_1);
 
                                 returnData = serializer.Serialize(responseMain_1);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {

@@ -131,7 +131,7 @@ namespace SynoLia
                                 rows.Add("StatusMsg", "Select below available scratch cards.");
                                 rowss.Add(rows);
                                 sInsert = serializer.Serialize(rowss);
-                                sInsert = sInsert.Replace("\\", "");
+                                sInsert = sInsert.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -474,7 +474,7 @@ namespace SynoLia
                                 rows.Add("StatusMsg", "success");
                                 rowss.Add(rows);
                                 sInsert = serializer.Serialize(rowss);
-                                sInsert = sInsert.Replace("\\", "");
+                                sInsert = sInsert.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -604,7 +604,7 @@ namespace SynoLia
                                 rows.Add("StatusMsg", "success");
                                 rowss.Add(rows);
                                 sInsert = serializer.Serialize(rowss);
-                                sInsert = sInsert.Replace("\\", "");
+                                sInsert = sInsert.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -82,7 +82,7 @@ namespace SynoLia
                                 dictData.Add("StatusMsg", "success");
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "");
+                                sJson = sJson.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -197,7 +197,7 @@ namespace SynoLia
                                 dictData.Add("Status", "success");
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "");
+                                sJson = sJson.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -381,7 +381,7 @@ namespace SynoLia
                                 dictData.Add("TotalHoliday", ltotalHoliday.ToString() == "" || ltotalHoliday.ToString() == "0" ? "0" : ltotalHoliday.ToString());
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                sJson = sJson.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                             else
                             {
@@ -390,7 +390,7 @@ namespace SynoLia
                                 dictData.Add("StatusMsg", "No Recored Found.");
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                sJson = sJson.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                         }
                         else
@@ -591,7 +591,7 @@ namespace SynoLia
                                 dictData.Add("Status", "success");
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                sJson = sJson.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                             else
                             {
@@ -600,7 +600,7 @@ namespace SynoLia
                                 dictData.Add("StatusMsg", "No Recored Found.");
                                 finalRow.Add(dictData);
                                 sJson = oJavaScriptSerializer.Serialize(finalRow);
-                                sJson = sJson.Replace(@"\", "").Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                sJson = sJson.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
 
 

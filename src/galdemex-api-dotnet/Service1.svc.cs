@@ -148,7 +148,7 @@ namespace SynoLia
                                     };
                                     response.Add(data);
                                     returnString = serializer.Serialize(response);
-                                    returnString = returnString.Replace("\\", "");
+                                    returnString = returnString.Replace("\\u0026", "&");
                                 }
                                 else
                                 {
@@ -344,7 +344,7 @@ namespace SynoLia
 
 
                                     returnString = serializer.Serialize(response);
-                                    returnString = returnString.Replace("\\", "");
+                                    returnString = returnString.Replace("\\u0026", "&");
                                 }
                                 else
                                 {

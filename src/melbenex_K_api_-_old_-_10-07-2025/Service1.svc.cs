@@ -114,7 +114,7 @@ namespace SynoLia
                                 data.Add("Status", "success");
                                 responseData.Add(data);
                                 returnResult = js.Serialize(responseData);
-                                returnResult = returnResult.Replace("\\", "");
+                                returnResult = returnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -245,7 +245,7 @@ namespace SynoLia
                                 data.Add("Status", "success");
                                 responseData.Add(data);
                                 returnResult = js.Serialize(responseData);
-                                returnResult = returnResult.Replace("\\", "");
+                                returnResult = returnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -369,7 +369,7 @@ namespace SynoLia
                                 data.Add("Status", "success");
                                 responseData.Add(data);
                                 returnResult = js.Serialize(responseData);
-                                returnResult = returnResult.Replace("\\", "");
+                                returnResult = returnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -490,7 +490,7 @@ namespace SynoLia
                                 data.Add("Status", "success");
                                 responseData.Add(data);
                                 returnResult = js.Serialize(responseData);
-                                returnResult = returnResult.Replace("\\", "");
+                                returnResult = returnResult.Replace("\\u0026", "&");
                             }
                             else
                             {

@@ -479,7 +479,7 @@ namespace SynoLia
 
                                 objRow.Add(responeRow);
                                 responeData = serializer.Serialize(objRow);
-                                responeData = responeData.Replace("\\", "");
+                                responeData = responeData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -610,7 +610,7 @@ namespace SynoLia
 
                                 objRow.Add(responeRow);
                                 responeData = serializer.Serialize(objRow);
-                                responeData = responeData.Replace("\\", "");
+                                responeData = responeData.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -735,7 +735,7 @@ namespace SynoLia
 
                                 objRow.Add(responeRow);
                                 responeData = serializer.Serialize(objRow);
-                                responeData = responeData.Replace("\\", "");
+                                responeData = responeData.Replace("\\u0026", "&");
                             }
                             else
                             {

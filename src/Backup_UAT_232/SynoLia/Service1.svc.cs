@@ -119,7 +119,7 @@ namespace SynoLia
                                 DR.Add("StatusMsg", "Area Break Up Successfully Approved Or Reject.");
                                 ResponseDR.Add(DR);
                                 strRsponseData = positionSerializer.Serialize(ResponseDR);
-                                strRsponseData = strRsponseData.Replace(@"\", "");
+                                strRsponseData = strRsponseData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -130,7 +130,7 @@ namespace SynoLia
                                 DR.Add("StatusMsg", "Area Break Up Not Approved Or Reject.");
                                 ResponseDR.Add(DR);
                                 strRsponseData = positionSerializer.Serialize(ResponseDR);
-                                strRsponseData = strRsponseData.Replace(@"\", "");
+                                strRsponseData = strRsponseData.Replace(@"\u0026", "&");
                             }
                         }
                         else
@@ -278,7 +278,7 @@ namespace SynoLia
                             ResponseDR.Add(DR);
 
                             strRsponseData = positionSerializer.Serialize(ResponseDR);
-                            strRsponseData = strRsponseData.Replace(@"\", "");
+                            strRsponseData = strRsponseData.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -799,7 +799,7 @@ namespace SynoLia
                             ResponseDR.Add(DR);
 
                             strRsponseData = positionSerializer.Serialize(ResponseDR);
-                            strRsponseData = strRsponseData.Replace(@"\", "");
+                            strRsponseData = strRsponseData.Replace(@"\u0026", "&");
                         }
                         else
                         {

@@ -140,7 +140,7 @@ namespace SynoLia
                                     returnStr = serializer.Serialize(rows1);
 
                                     //to parse return output
-                                    returnStr = returnStr.Replace("\\", "");
+                                    returnStr = returnStr.Replace("\\u0026", "&");
                                 }
                                 else
                                 {
@@ -572,7 +572,7 @@ namespace SynoLia
                                     returnStr = serializer.Serialize(rows1);
 
                                     //to parse return output
-                                    returnStr = returnStr.Replace("\\", "");
+                                    returnStr = returnStr.Replace("\\u0026", "&");
                                 }
                                 else
                                 {
@@ -978,7 +978,7 @@ namespace SynoLia
                                     returnStr = serializer.Serialize(rows1);
 
                                     //to parse return output
-                                    returnStr = returnStr.Replace("\\", "");
+                                    returnStr = returnStr.Replace("\\u0026", "&");
                                 }
                                 else
                                 {

@@ -509,7 +509,7 @@ namespace SynoLia
 
                                 returnValue.Add(respRow1);
                                 responseString = serializer.Serialize(returnValue);
-                                responseString = responseString.Replace(@"\", "");
+                                responseString = responseString.Replace(@"\u0026", "&");
                             }
                             else
                             {

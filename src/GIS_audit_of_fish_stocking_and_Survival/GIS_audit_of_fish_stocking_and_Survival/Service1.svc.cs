@@ -185,7 +185,7 @@ namespace SynoLia
                             mydict.Add("StatusMsg", "Tour Plan successfully deleted.");
                             myList.Add(mydict);
                             returnData = js.Serialize(myList);
-                            returnData = returnData.Replace(@"\", "");
+                            returnData = returnData.Replace(@"\u0026", "&");
                         }
                         else
                         {
@@ -292,7 +292,7 @@ namespace SynoLia
                                 mydict.Add("Status", "success");
                                 myListPayload.Add(mydict);
                                 returnData = js.Serialize(myListPayload);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -417,7 +417,7 @@ namespace SynoLia
                                 mydict.Add("Status", "success");
                                 myListPayload.Add(mydict);
                                 returnData = js.Serialize(myListPayload);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {
@@ -612,7 +612,7 @@ namespace SynoLia
                                 mydict.Add("TotalApprovedAmount", TotalOtherExpenseApprovedAmount);
                                 myListPayload.Add(mydict);
                                 returnData = js.Serialize(myListPayload);
-                                returnData = returnData.Replace(@"\", "");
+                                returnData = returnData.Replace(@"\u0026", "&");
                             }
                             else
                             {

@@ -145,7 +145,7 @@ namespace SynoLia
                                 }
 
                                 sReturnResult = serializer.Serialize(lstDict);
-                                sReturnResult = sReturnResult.Replace("\\", "");
+                                sReturnResult = sReturnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -380,7 +380,7 @@ namespace SynoLia
                                 lstDict.Add(responseData);
 
                                 sReturnResult = serializer.Serialize(lstDict);
-                                sReturnResult = sReturnResult.Replace("\\", "");
+                                sReturnResult = sReturnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -518,7 +518,7 @@ namespace SynoLia
                                 lstDict.Add(responseData);
 
                                 sReturnResult = serializer.Serialize(lstDict);
-                                sReturnResult = sReturnResult.Replace("\\", "");
+                                sReturnResult = sReturnResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -713,7 +713,7 @@ namespace SynoLia
                             responseData.Add("Status", "success");
                             lstDict.Add(responseData);
                             sReturnResult = serializer.Serialize(lstDict);
-                            sReturnResult = sReturnResult.Replace("\\", "");
+                            sReturnResult = sReturnResult.Replace("\\u0026", "&");
                         }
                         else
                         {
@@ -839,7 +839,7 @@ namespace SynoLia
                             }
 
                             sReturnResult = serializer.Serialize(lstDict);
-                            sReturnResult = sReturnResult.Replace("\\", "");                          
+                            sReturnResult = sReturnResult.Replace("\\u0026", "&");                          
                         }
                         else
                         {

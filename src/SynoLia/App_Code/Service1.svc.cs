@@ -130,7 +130,7 @@ namespace SynoLia
                                     responsetourVisit.Add("Status", "success");
                                     objTourList.Add(responsetourVisit);
                                     responseData = serializer.Serialize(objTourList);
-                                    responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                    responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                 }
                                 else
                                 {
@@ -139,7 +139,7 @@ namespace SynoLia
                                     responsetourVisit.Add("StatusMsg", "No Recored Found.");
                                     objTourList.Add(responsetourVisit);
                                     responseData = serializer.Serialize(objTourList);
-                                    responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                    responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                 }
                             }
                             else
@@ -361,7 +361,7 @@ namespace SynoLia
                                 responsetourVisit.Add("Status", "success");
                                 objTourList.Add(responsetourVisit);
                                 responseData = serializer.Serialize(objTourList);
-                                responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                             else
                             {
@@ -370,7 +370,7 @@ namespace SynoLia
                                 responsetourVisit.Add("StatusMsg", "No Recored Found.");
                                 objTourList.Add(responsetourVisit);
                                 responseData = serializer.Serialize(objTourList);
-                                responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                             }
                         }
 
@@ -503,7 +503,7 @@ namespace SynoLia
                                     responsetourVisit.Add("Status", "success");
                                     objTourList.Add(responsetourVisit);
                                     responseData = serializer.Serialize(objTourList);
-                                    responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                    responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                 }
                                 else
                                 {
@@ -512,7 +512,7 @@ namespace SynoLia
                                     responsetourVisit.Add("StatusMsg", "No Recored Found.");
                                     objTourList.Add(responsetourVisit);
                                     responseData = serializer.Serialize(objTourList);
-                                    responseData = responseData.Replace(@"\", string.Empty).Replace(@"u003c", "<").Replace(@"u003e", ">");
+                                    responseData = responseData.Replace(@"\u0026", "&").Replace(@"\u003c", "<").Replace(@"\u003e", ">");
                                 }
                             }
                             else

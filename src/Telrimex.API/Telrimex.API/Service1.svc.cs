@@ -107,7 +107,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -213,7 +213,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -343,7 +343,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -538,7 +538,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -654,7 +654,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {
@@ -771,7 +771,7 @@ namespace SynoLia
                                 row1.Add("Status", "success");
                                 listJsonResult.Add(row1);
                                 strResult = jss.Serialize(listJsonResult);
-                                strResult = strResult.Replace("\\", "");
+                                strResult = strResult.Replace("\\u0026", "&");
                             }
                             else
                             {

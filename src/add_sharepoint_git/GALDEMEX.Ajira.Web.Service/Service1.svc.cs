@@ -96,7 +96,7 @@ namespace SynoLia
                                 parentRow.Add(output);
 
                                 response = js.Serialize(parentRow);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
 
                             }
                             else
@@ -221,7 +221,7 @@ namespace SynoLia
                                 parentRow.Add(output);
 
                                 response = js.Serialize(parentRow);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
 
                             }
                             else
@@ -342,7 +342,7 @@ namespace SynoLia
                                 parentRow.Add(output);
 
                                 response = js.Serialize(parentRow);
-                                response = response.Replace(@"\", "");
+                                response = response.Replace(@"\u0026", "&");
 
                             }
                             else
@@ -667,7 +667,7 @@ namespace SynoLia
                             parentRow.Add(output);
 
                             response = js.Serialize(parentRow);
-                            response = response.Replace(@"\", "");
+                            response = response.Replace(@"\u0026", "&");
 
 
                         }

@@ -88,7 +88,7 @@ namespace SynoLia
                                 Temp.Add("Status", "success");
                                 Table.Add(Temp);
                                 jsonString = serializer.Serialize(Table);
-                                jsonString = jsonString.Replace(@"\", "");
+                                jsonString = jsonString.Replace(@"\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
                         }
@@ -182,7 +182,7 @@ namespace SynoLia
                                 Temp.Add("Status", "success");
                                 Table.Add(Temp);
                                 jsonString = serializer.Serialize(Table);
-                                jsonString = jsonString.Replace(@"\", "");
+                                jsonString = jsonString.Replace(@"\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
 
@@ -431,7 +431,7 @@ namespace SynoLia
                                 Temp.Add("Status", "success");
                                 Table.Add(Temp);
                                 jsonString = serializer.Serialize(Table);
-                                jsonString = jsonString.Replace(@"\", "");
+                                jsonString = jsonString.Replace(@"\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
                         }
@@ -531,7 +531,7 @@ namespace SynoLia
                                 Temp.Add("Status", "success");
                                 Table.Add(Temp);
                                 jsonString = serializer.Serialize(Table);
-                                jsonString = jsonString.Replace(@"\", "");
+                                jsonString = jsonString.Replace(@"\u0026", "&");
                             }
                             else { throw new Exception("No Records Found."); }
                         }
