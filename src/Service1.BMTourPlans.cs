@@ -65,7 +65,7 @@ namespace SynoLia
                         if (newSessionId == SessionId)
                         {
                             DataSet ds = new DataSet();
-                            if (CustomerTypeId == 2)
+                            if (CustomerTypeId == (int)PartyType.Stockist)
                             {
                                 ds = SqlHelper.ExecuteDataset(connString, "StockistMaster_Get_4_App", 0, Convert.ToInt64(EmployeeId));
                             }
@@ -82,7 +82,7 @@ namespace SynoLia
                             {
                                 if (ds.Tables[0].Rows.Count > 0)
                                 {
-                                    if (CustomerTypeId == 2)
+                                    if (CustomerTypeId == (int)PartyType.Stockist)
                                     {
                                         foreach (DataRow dr in ds.Tables[0].Rows)
                                         {
@@ -235,7 +235,7 @@ namespace SynoLia
                         if (newSessionId == SessionId)
                         {
                             DataSet ds = new DataSet();
-                            if (CustomerTypeId == 2 && TourPlanType == 0)
+                            if (CustomerTypeId == (int)PartyType.Stockist && TourPlanType == 0)
                             {
                                 ds = SqlHelper.ExecuteDataset(connString, "StockistMaster_Get_4_App", 0, Convert.ToInt64(EmployeeId));
                             }
@@ -268,7 +268,7 @@ namespace SynoLia
                             {
                                 if (ds.Tables[0].Rows.Count > 0)
                                 {
-                                    if (CustomerTypeId == 2 && TourPlanType == 0)
+                                    if (CustomerTypeId == (int)PartyType.Stockist && TourPlanType == 0)
                                     {
                                         foreach (DataRow dr in ds.Tables[0].Rows)
                                         {

@@ -205,7 +205,7 @@ namespace SynoLia
                                             int CustomerTypeId = Convert.ToInt32(TPD["CustomerTypeId"]);
                                             long TourPlanDetailIdRow = Convert.ToInt64(TPD["TourPlanDetailId"]);
                                             long BMEmployeeId = Convert.ToInt64(TPD["BMEmployeeId"]);
-                                            bool IsStockist = CustomerTypeId == 2 ? true : false;
+                                            bool IsStockist = CustomerTypeId == (int)PartyType.Stockist ? true : false;
                                             if (businessPartnerId > 0)
                                             {
                                                 if (TourPlanDetailIdRow == 0)
@@ -302,7 +302,7 @@ namespace SynoLia
             }
             if (tourPlanId > 0)
             {
-                bool IsStockist = (customerTypeId == 2) ? true : false;
+                bool IsStockist = (customerTypeId == (int)PartyType.Stockist) ? true : false;
                 if (businessPartnerId > 0)
                 {
                     tourPlanDetailId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "TourPlan_Detail_Save_v2", new Object[] { tourPlanId, businessPartnerId, customerTypeId, IsStockist }));

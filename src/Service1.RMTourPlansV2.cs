@@ -170,7 +170,7 @@ namespace SynoLia
 							sqlParams = new List<SqlParameter>();
 							sqlParams = SqlHelper.Set_SQL_Parameters(paramname_tp, paramvalue_tp);
 							DataSet dsbp = new DataSet();
-							if (CustomerTypeId == 2)
+							if (CustomerTypeId == (int)PartyType.Stockist)
 							{
 								dsbp = SqlHelper.ExecuteDataset(connString, "StockistMaster_Get_4_App", new Object[] { 0, Convert.ToInt64(EmployeeId) });
 							}
@@ -180,7 +180,7 @@ namespace SynoLia
 							}
 							if (dsbp.Tables.Count > 0 && dsbp.Tables[0].Rows.Count > 0)
 							{
-								if (CustomerTypeId == 2)
+								if (CustomerTypeId == (int)PartyType.Stockist)
 								{
 									foreach (DataRow dr in dsbp.Tables[0].Rows)
 									{

@@ -219,7 +219,7 @@ namespace SynoLia
                             bmEmployeeIds =string.Join(",", bmEmployeeIds.Split(',').Select(x => string.Format("'{0}'", x)).ToList());
 
                             DataSet dsTourPlan = new DataSet();
-                            if (customerTypeId == 2 && tourPlanType == 0)
+                            if (customerTypeId == (int)PartyType.Stockist && tourPlanType == 0)
                             {
                                 dsTourPlan = SqlHelper.ExecuteDataset(connString, "StockistMaster_Get_4_App_by_RMZM", bmEmployeeIds);
                             }
@@ -247,7 +247,7 @@ namespace SynoLia
                             }
                             if (dsTourPlan.Tables.Count > 0 && dsTourPlan.Tables[0].Rows.Count > 0)
                             {
-                                if (customerTypeId == 2 && tourPlanType == 0)
+                                if (customerTypeId == (int)PartyType.Stockist && tourPlanType == 0)
                                 {
                                     foreach (DataRow _dr in dsTourPlan.Tables[0].Rows)
                                     {

@@ -234,7 +234,7 @@ namespace SynoLia
                                             long BusinessPartnerId = Convert.ToInt64(drDetail["BusinessPartnerId"]);
                                             int IsApproved = Convert.ToInt32(drDetail["IsApproved"]);
                                             int CustomerTypeId = Convert.ToInt32(drDetail["CustomerTypeId"]);
-                                            bool IsStockist = CustomerTypeId == 2 ? true : false;
+                                            bool IsStockist = CustomerTypeId == (int)PartyType.Stockist ? true : false;
 
                                             if (BusinessPartnerId > 0)
                                             {
