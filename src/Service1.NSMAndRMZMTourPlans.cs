@@ -177,7 +177,7 @@ namespace SynoLia
                             int weekNo = dtTourPlanDate.GetWeekOfMonth();
                             string PreferredDay = DateTime.ParseExact(tourPlanDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("dddd");
 
-                            if (TourPlan_CheckDuplicate_v2(tourPlanId, tourPlanName, (long)TourPlan_CreatedBy, PreferredDay, dtTourPlanDate) <= 0)
+                            if (TourPlan_CheckDuplicate_v2(tourPlanId, tourPlanName, TourPlan_CreatedBy, PreferredDay, dtTourPlanDate) <= 0)
                             {
                                 string[] parmsArrayTPSave = new string[] { "@TourPlanId", "@TourPlanName", "@PreferredDay", "@TourPlanDate", "@TourPlanType", "@TerritoryMarketDetailId", "@OtherFieldWorkId", "@OtherFieldWorkRemark" };
                                 object[] parmsValueTPSave = new object[] { tourPlanId, tourPlanName, PreferredDay, dtTourPlanDate, tourPlanType, TerritoryMarketDetailId, OtherFieldWorkId, OtherFieldWorkRemark };
