@@ -644,7 +644,8 @@ namespace SynoLia
                                 foreach (DataRow dr0 in dt1.Rows)
                                 {
                                     string[] tId = Convert.ToString(dr0["TerritoryBreakupId"]).Split('|');
-                                    if (Convert.ToInt64(dr0["StandardFareChartId"]) == 0 && (!newRoutes.Add(tId[0] + "|" + tId[1]) || Territory_Standard_Fare_CheckDuplicate_v2(Convert.ToInt64(EmployeeId), Convert.ToInt64(tId[0]), Convert.ToInt64(tId[1])) > 0))
+                                    long routeFrom = Convert.ToInt64(tId[0]), routeTo = Convert.ToInt64(tId[1]);
+                                    if (Convert.ToInt64(dr0["StandardFareChartId"]) == 0 && (!newRoutes.Add(Math.Min(routeFrom, routeTo) + "|" + Math.Max(routeFrom, routeTo)) || Territory_Standard_Fare_CheckDuplicate_v2(Convert.ToInt64(EmployeeId), routeFrom, routeTo) > 0))
                                         throw new Exception("Territory Standard Fare Chart Detail already exists");
                                 }
                                 foreach (DataRow dr1 in dt1.Rows)

@@ -198,7 +198,8 @@ def test_bm_saves_a_fare_chart_of_a_route_once_either_way():
         ["20.00", "Pending"]]
     assert error(call("Offline_TerritoryStandardFareChart_Save", chart("13002|13001"))) == "Territory Standard Fare Chart Detail already exists"
     assert error(call("Offline_TerritoryStandardFareChart_Save", chart("13002|13002", "13002|13001"))) == "Territory Standard Fare Chart Detail already exists"
-    assert sql("SELECT COUNT(*) FROM TerritoryStandardFareChart WHERE EmployeeId = %d AND TerritoryBreakupId_From = 13002" % BM) == [["0"]]
+    assert error(call("Offline_TerritoryStandardFareChart_Save", chart("13003|13004", "13004|13003"))) == "Territory Standard Fare Chart Detail already exists"
+    assert sql("SELECT COUNT(*) FROM TerritoryStandardFareChart WHERE EmployeeId = %d AND TerritoryBreakupId_From IN (13002, 13003, 13004)" % BM) == [["0"]]
 
 
 # ---- Rules and error paths ----
