@@ -376,10 +376,10 @@ namespace SynoLia
                         if (Helper.Generate_N_Validate_Session(Names_Arr_Login[0], Names_Arr_Login[1]) == SessionId)
                         {
 
-                            string[] paramNameArr1 = new string[] { "@StandardFareChartId", "@EmployeeId" };
                             if (Helper.getParentEmployeeId(Convert.ToInt64(BMEmployeeId), connString) != Convert.ToInt64(EmployeeId))
                                 throw new Exception("Invalid BMEmployeeId.");
 
+                            string[] paramNameArr1 = new string[] { "@StandardFareChartId", "@EmployeeId" };
                             object[] paramValuesArr1 = new object[] { StandardFareChartId, Convert.ToInt64(BMEmployeeId) };
 
 
