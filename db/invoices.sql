@@ -164,6 +164,7 @@ DROP PROCEDURE IF EXISTS Order_InvoiceNo_Save;
 DROP PROCEDURE IF EXISTS Order_Invoice_Claim_Get;
 DROP PROCEDURE IF EXISTS Get_InvoiceImageIds_By_InvoiceNo_N_OrderId;
 DROP PROCEDURE IF EXISTS Order_Invoice_Claim_Approval_Update;
+DROP PROCEDURE IF EXISTS Order_Get_EmployeeId;
 DELIMITER //
 CREATE PROCEDURE Order_InvoiceNo_Save(IN OrderId BIGINT, IN InvoiceNo VARCHAR(100), IN InvoiceValue DECIMAL(18,2),
     IN NorlavelInvoiceValue DECIMAL(18,2), IN InvoiceImage VARCHAR(200), IN InvoiceClaimDateTime DATETIME)
@@ -217,6 +218,12 @@ BEGIN
         o.ClaimApproveByZM = IF(ParentType = 'ZM' AND IsApprove = 1, ClaimDateTime, o.ClaimApproveByZM),
         o.ClaimRejectByZM = IF(ParentType = 'ZM' AND IsApprove = 0, ClaimDateTime, o.ClaimRejectByZM)
     WHERE o.OrderId = OrderId;
+END //
+
+-- The employee who took an order.
+CREATE PROCEDURE Order_Get_EmployeeId(IN OrderId BIGINT)
+BEGIN
+    SELECT o.EmployeeId FROM OrderMaster o WHERE o.OrderId = OrderId;
 END //
 DELIMITER ;
 

@@ -292,6 +292,11 @@ namespace SynoLia
                         string[] valSeesionEmp = Convert.ToString(_responseValidation).Split('|');
                         if (Helper.Generate_N_Validate_Session(valSeesionEmp[0], valSeesionEmp[1]) == SessionId)
                         {
+                            // the RM over the BM, or the ZM over that RM (ParentType), reads the BM's claims
+                            long RMEmployeeId = Helper.getParentEmployeeId(Convert.ToInt64(EmployeeId), connString);
+                            if ((parentType == "ZM" ? Helper.getParentEmployeeId(RMEmployeeId, connString) : RMEmployeeId) != Convert.ToInt64(EmployeeParent))
+                                throw new Exception("Invalid BMEmployeeId.");
+
                             string[] P = {  "@EmployeeId", "@iMonth", "@iYear", "@ParentType" };
                             object[] O = {  EmployeeId, ByMonth, ByYear, parentType };
                             List<SqlParameter> L = new List<SqlParameter>();
@@ -452,6 +457,10 @@ namespace SynoLia
                                 if (orderId>0)
                                 {
                                     
+                                    // only the RM over the order's employee, or the ZM over that RM (ParentType), decides its claim
+                                    long RMEmployeeId = Helper.getParentEmployeeId(Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Order_Get_EmployeeId", new object[] { orderId })), connString);
+                                    if ((parentType == "ZM" ? Helper.getParentEmployeeId(RMEmployeeId, connString) : RMEmployeeId) != _BPEmployeeId)
+                                        throw new Exception("Invalid OrderId.");
                                     for ( int j = 0; j < orderInvoiceList.Length; j++)
                                     {
                                         long orderInvoieImageId = orderInvoiceList[j] == "" ? 0 : Convert.ToInt64(orderInvoiceList[j]);

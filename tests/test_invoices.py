@@ -95,12 +95,20 @@ def test_rm_reads_the_claims_of_a_bm_grouped_by_invoice():
     assert invoice["OrderInvoiceImageId"] == "7001,7002"
     assert invoice["objOrderInvoiceData_DivisinWise"] == [
         {"InvoiceValue": 200.0, "Product_DivisionName": "Invoice Division"}, {"InvoiceValue": 150.0, "Product_DivisionName": ""}]
+    # the ZM is not the BM's RM
+    assert call("Order_Invoice_Claim_Get_4_RMZM", signed_in(
+        7002, 7002, BMEmployeeId="7004", ByMonth=str(TODAY.month), ByYear=str(TODAY.year), ParentType="RM")) == [
+        {"Status": "error", "StatusMsg": "Invalid BMEmployeeId."}]
 
 
 def test_claim_approved_by_rm_goes_on_to_the_zm():
     fields = dict(BMEmployeeId="7005", ByMonth=str(TODAY.month), ByYear=str(TODAY.year))
     sql("UPDATE OrderInvoiceImage SET ClaimApproveByRM = NULL, ClaimRejectByRM = NULL, ClaimApproveByZM = NULL, "
         "ClaimRejectByZM = NULL WHERE OrderId = 7002")
+    # a BM beside the order's BM decides nothing on it
+    assert call("Order_Invoice_Claim_Approval_Update_By_RMZM", signed_in(
+        7004, 7004, ParentType="RM", OrderDetails=[{"OrderId": "7002", "IsApproved": "0", "OrderInvoiceImageId": "7003"}])) == [
+        {"Status": "error", "StatusMsg": "Invalid OrderId."}]
     ok(call("Order_Invoice_Claim_Approval_Update_By_RMZM", signed_in(
         7003, 7003, ParentType="RM", OrderDetails=[{"OrderId": "7002", "IsApproved": "1", "OrderInvoiceImageId": "7003"}])))
     assert sql("SELECT ClaimApproveByRM IS NOT NULL, ClaimRejectByRM IS NULL FROM OrderInvoiceImage WHERE OrderInvoiceImageId = 7003") == [["1", "1"]]
