@@ -403,7 +403,7 @@ namespace SynoLia
                                 string[] parameters2 = { "@VisitDetailLatLongId", "@VisitDetailId", "@Latitude", "@Longitude", "@KMTravelled", "@FromTime", "@ToTime" };
                                 object[] values2 = { 0, TargetId, Latitude, Longitude, KMTravelled, FromTime, ToTime };
                                 sqlprm = SqlHelper.Set_SQL_Parameters(parameters2, values2);
-                                SqlHelper.ExecuteReader(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_Save", sqlprm.ToArray());
+                                SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_Save", sqlprm.ToArray());
                             }
 
                             respRow = new Dictionary<string, object>();
@@ -652,7 +652,7 @@ namespace SynoLia
                             string[] parameters1 = { "@TourPlanDetailId", "@TourStartDateTime", "@Latitude", "@Longitude", "@TourEndDateTime", "@VisitStatus", "@BMMeetingOptionId", "@OtherRemark", "@EmployeeId", "@TourReachedDestinationDateTime", "@TourMeetingStartedDateTime", "@KMTravelled", "@TravellingWithParentId" };
                             object[] values1 = { TourPlanDetailId, TourStartDateTime, Latitude, Longitude, TourEndDateTime, VisitStatus, BMMeetingOptionId, OtherRemark, EmpId, TourReachedDestinationDateTime, TourMeetingStartedDateTime, DistanceTravelledInMeter, TravellingWithParnetId };
                             sqlprm = SqlHelper.Set_SQL_Parameters(parameters1, values1);
-                            SqlHelper.ExecuteReader(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_From_APP_Save", sqlprm.ToArray());
+                            SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_From_APP_Save", sqlprm.ToArray());
 
                             respRow = new Dictionary<string, object>();
                             respRow.Add("Status", "success");

@@ -725,7 +725,7 @@ namespace SynoLia
                                         trackMode
                                     };
                             SQLParameters = SqlHelper.Set_SQL_Parameters(names1, values1);
-                            SqlHelper.ExecuteReader(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_From_APP_Save_new", SQLParameters.ToArray());
+                            SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Visit_Detail_Latitude_Longitude_From_APP_Save_new", SQLParameters.ToArray());
                             TResponse = new Dictionary<string, object>();
                             TResponse.Add("Status", "success");
                             TResponse.Add("StatusMsg", "Visit Details successfully saved");

@@ -775,6 +775,7 @@ namespace SynoLia
                                     objHoliD.EmployeeId = Convert.ToInt32(Convert.ToString(sdrHoliD["EmployeeId"]));
                                     listHoliday.Add(objHoliD);
                                 }
+                                sdrHoliD.Close();
                                 foreach (DataRow row in dsetCalendar.Tables[0].Rows)
                                 {
                                     if (!(Convert.ToInt16(row["iMonth"]) == 2 && Convert.ToInt16(row["iYear"]) == 2020 && Convert.ToInt16(row["iday"]) > 29))
