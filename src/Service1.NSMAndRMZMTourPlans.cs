@@ -195,7 +195,7 @@ namespace SynoLia
                                     Add_Notification_Details(TourPlan_CreatedBy, "TourPlan Created", "has Created/Updated TourPlan.", AttendanceParentEmployeeId);
                                     SqlHelper.ExecuteScalar(connString, "TourPlan_Detail_Delete_By_TourPlanId", new object[] { tourPlanId });
 
-                                    if (tourPlanType != 1)
+                                    if (tourPlanType != 1 && dtrequestDataDetails != null)
                                     {
                                         long tourPlanDetailId = 0;
                                         foreach (DataRow TPD in dtrequestDataDetails.Rows)

@@ -226,7 +226,7 @@ namespace SynoLia
 
                                     SqlHelper.ExecuteScalar(connString, "TourPlan_Detail_Delete_By_TourPlanId", new object[] { TourPlanId });
 
-                                    if (TourPlanType != 1)
+                                    if (TourPlanType != 1 && dtNewDetail != null)
                                     {
                                         long TourPlanDetailId = 0;
                                         foreach (DataRow drDetail in dtNewDetail.Rows)

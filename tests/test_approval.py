@@ -102,7 +102,7 @@ def test_nsm_lists_the_bms_under_him():
 
 def test_rm_and_zm_plan_together_and_a_second_plan_that_day_is_refused():
     sql("DELETE t, te FROM TourPlan t LEFT JOIN TourPlanEmployee te ON te.TourPlanId = t.TourPlanId "
-        "WHERE t.EmployeeId = 10003 AND t.TourPlanDate = '2031-03-17'")
+        "WHERE t.EmployeeId = 10003 AND t.TourPlanDate IN ('2031-03-17', '2031-03-18')")
     request = signed_in(*RM, TourPlanId="0", TourPlanName="Joint visits", TourPlanDate="17/03/2031", TourPlanType="0",
                         TerritoryMarketDetailId="0", OtherFieldWorkId="0", BMEmployeeIds="10004", PlanDetails=[
                             {"BusinessPartnerId": "10001", "IsApproved": "1", "CustomerTypeId": "10001", "TourPlanDetailId": "10001", "BMEmployeeId": "10004"}])
@@ -112,6 +112,10 @@ def test_rm_and_zm_plan_together_and_a_second_plan_that_day_is_refused():
                "JOIN TourPlanDetailEmployee de ON de.TourPlanDetailId = d.TourPlanDetailId AND de.EmployeeId = 10003 "
                "WHERE te.EmployeeId = 10003 AND t.TourPlanDate = '2031-03-17'") == [["Joint visits", "10001", "10001", "1"]]
     assert call("TourPlan_Save_By_RMZM", request) == [{"Status": "error", "StatusMsg": "TourPlan detail already exists"}]
+    # a plan without partners is saved too
+    del request["PlanDetails"]
+    request["TourPlanDate"] = "18/03/2031"
+    assert call("TourPlan_Save_By_RMZM", request)[0]["Status"] == "success"
 
 
 def test_nsm_lists_everyone_under_him():

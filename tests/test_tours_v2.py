@@ -41,6 +41,9 @@ def test_save_a_plan_with_its_partners():
     assert sql("SELECT d.BusinessPartnerId, x.EmployeeId, x.IsApproved FROM TourPlanDetail d JOIN TourPlanDetailEmployee x "
                "ON x.TourPlanDetailId = d.TourPlanDetailId WHERE d.TourPlanId = %s ORDER BY 1" % plan) == [["9001", "9004", "0"], ["9003", "9004", "0"]]
     assert sql("SELECT COUNT(*) FROM NotificationDetails WHERE SenderEmployeeId = 9004 AND ReceiverEmployeeId = 9003")[0][0] != "0"
+    # saved again without its partners, it keeps none
+    assert save_plan(BM, "03/02/2030", [], TourPlanId=plan)[0]["Status"] == "success"
+    assert sql("SELECT COUNT(*) FROM TourPlanDetail WHERE TourPlanId = %s" % plan) == [["0"]]
 
 
 def test_list_the_plans_of_a_month():
