@@ -292,9 +292,8 @@ namespace SynoLia
                         string[] valSeesionEmp = Convert.ToString(_responseValidation).Split('|');
                         if (Helper.Generate_N_Validate_Session(valSeesionEmp[0], valSeesionEmp[1]) == SessionId)
                         {
-                            // the RM over the BM, or the ZM over that RM (ParentType), reads the BM's claims
-                            long RMEmployeeId = Helper.getParentEmployeeId(Convert.ToInt64(EmployeeId), connString);
-                            if ((parentType == "ZM" ? Helper.getParentEmployeeId(RMEmployeeId, connString) : RMEmployeeId) != Convert.ToInt64(EmployeeParent))
+                            // only the one who decides the BM's claims reads them
+                            if (getClaimApproverEmployeeId(Convert.ToInt64(EmployeeId), parentType) != Convert.ToInt64(EmployeeParent))
                                 throw new Exception("Invalid BMEmployeeId.");
 
                             string[] P = {  "@EmployeeId", "@iMonth", "@iYear", "@ParentType" };
@@ -404,6 +403,12 @@ namespace SynoLia
         {
             return Convert.ToString(SqlHelper.ExecuteScalar(connString, "Get_InvoiceImageIds_By_InvoiceNo_N_OrderId", orderId, invoiceNo));
         }
+        // the one who decides an employee's invoice claims: his parent, the RM (ParentType RM), or the ZM over that RM (ZM)
+        private long getClaimApproverEmployeeId(long employeeId, string parentType)
+        {
+            long RMEmployeeId = Helper.getParentEmployeeId(employeeId, connString);
+            return parentType == "ZM" ? Helper.getParentEmployeeId(RMEmployeeId, connString) : RMEmployeeId;
+        }
         public string Order_Invoice_Claim_Approval_Update_By_RMZM(string requestData)
         {
             string replyString = "";
@@ -457,9 +462,8 @@ namespace SynoLia
                                 if (orderId>0)
                                 {
                                     
-                                    // only the RM over the order's employee, or the ZM over that RM (ParentType), decides its claim
-                                    long RMEmployeeId = Helper.getParentEmployeeId(Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Order_Get_EmployeeId", new object[] { orderId })), connString);
-                                    if ((parentType == "ZM" ? Helper.getParentEmployeeId(RMEmployeeId, connString) : RMEmployeeId) != _BPEmployeeId)
+                                    // only the one who decides the claims of the order's employee decides its claim
+                                    if (getClaimApproverEmployeeId(Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Order_Get_EmployeeId", new object[] { orderId })), parentType) != _BPEmployeeId)
                                         throw new Exception("Invalid OrderId.");
                                     for ( int j = 0; j < orderInvoiceList.Length; j++)
                                     {
